@@ -1,0 +1,15 @@
+using UnityEngine;
+using ALRATO.Controllers;
+
+namespace MatchThree.Controllers
+{
+	/// <summary>
+	/// Base for level controllers; LevelStart is an empty hook.
+	/// </summary>
+	public abstract class AbstractLevelController : AbstractController<LevelController>
+	{
+		protected void LevelStart()
+		{
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using FS.Events;
+using UnityEngine;
+using MatchThree.Levels.Models;
+
+namespace MatchThree.Events
+{
+    /// <summary>
+    /// Carries no data; only signals that the level ended as complete.
+    /// </summary>
+    public class LevelCompleteEvent : Event
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using FS.Events;
+
+namespace MatchThree.Events
+{
+    /// <summary>
+    /// Carries no data; signals that level data finished loading.
+    /// </summary>
+    public class LevelDataLoadedEvent : Event
+    {
+    }
+}
