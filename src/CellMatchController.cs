@@ -1,6 +1,6 @@
 using System;
-using ALRATO.Controllers;
-using ALRATO.Events;
+using FS.Controllers;
+using FS.Events;
 using MatchThree.Behaviours;
 using MatchThree.Board.Events;
 using MatchThree.Controllers;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using FS.Behaviours;
 using FS.Controllers;
+using MatchThree.Controllers;
 using UnityEngine;
 
 namespace MatchThree.Behaviours {

@@ -4,7 +4,7 @@ using MatchThree.Controllers;
 using MatchThree.Grid.Models;
 using MatchThree.Models;
 using UnityEngine;
-using ALRATO.Events;
+using FS.Events;
 
 namespace MatchThree.Behaviours
 {
@@ -128,13 +128,13 @@ namespace MatchThree.Behaviours
 
 				switch (model.CellSpecialType.Type)
 				{
-					case MatchStrategy<Cell>.StrategyType.HORIZONTAL_AXIS:
+					case MatchStrategy<Cell>.StrategyType.HORIZONTAL_BOMB:
 						childAnimator.SetAnimation("horizontal");
 						break;
-					case MatchStrategy<Cell>.StrategyType.VERTICAL_AXIS:
+					case MatchStrategy<Cell>.StrategyType.VERTICAL_BOMB:
 						childAnimator.SetAnimation("vertical");
 						break;
-					case MatchStrategy<Cell>.StrategyType.TWO_AXIS:
+					case MatchStrategy<Cell>.StrategyType.BOTH_AXIS:
 						childAnimator.SetAnimation("two_axis");
 						break;
 				}

@@ -1,7 +1,7 @@
 using MatchThree.Board.Events;
 using MatchThree.Grid.Models;
 using UnityEngine;
-using ALRATO.Events;
+using FS.Events;
 
 namespace MatchThree.Behaviours
 {

@@ -2,7 +2,7 @@ using System;
 using MatchThree.Board.Events;
 using MatchThree.Grid.Models;
 using UnityEngine;
-using ALRATO.Events;
+using FS.Events;
 
 namespace MatchThree.Behaviours
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ALRATO.Controllers;
+using FS.Controllers;
 
 namespace MatchThree.Controllers
 {

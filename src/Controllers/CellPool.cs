@@ -1,3 +1,4 @@
+using FS;
 using MatchThree.Grid.Models;
 
 namespace MatchThree.Controllers

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ALRATO.Controllers;
+using FS.Controllers;
 using MatchThree.Models;
 using MatchThree.UI.Behaviours;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ALRATO.Controllers;
+using FS.Controllers;
 using MatchThree.Grid.Models;
 using MatchThree.Models;
 using UnityEngine;

@@ -1,12 +1,9 @@
 using UnityEngine;
 using FS.Managers;
 using FS.Controllers;
-using FS.UI.Controllers;
 using FS.Events;
-using MatchThree.Items;
 using MatchThree.Store.Listeners;
 using MatchThree.UI.Controllers;
-using MatchThree.UI.Views;
 
 namespace MatchThree.Controllers{
     /// <summary>

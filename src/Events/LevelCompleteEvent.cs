@@ -1,6 +1,5 @@
 using FS.Events;
 using UnityEngine;
-using MatchThree.Levels.Models;
 
 namespace MatchThree.Events
 {

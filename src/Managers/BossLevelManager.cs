@@ -1,6 +1,6 @@
-using ALRATO.Controllers;
-using ALRATO.Events;
-using ALRATO.Coroutines.Utils;
+using FS.Controllers;
+using FS.Events;
+using FS.Coroutines.Utils;
 using MatchThree.Behaviours;
 using MatchThree.Controllers;
 using MatchThree.Controllers.Grid;

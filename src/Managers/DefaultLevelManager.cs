@@ -1,5 +1,5 @@
-using ALRATO.Controllers;
-using ALRATO.Events;
+using FS.Controllers;
+using FS.Events;
 using MatchThree.Controllers;
 using System.Collections;
 using UnityEngine;

@@ -1,6 +1,6 @@
-using ALRATO.Behaviours;
-using ALRATO.Controllers;
-using ALRATO.Events;
+using FS.Behaviours;
+using FS.Controllers;
+using FS.Events;
 using MatchThree.Controllers;
 using MatchThree.Controllers.Grid;
 using MatchThree.Events;

@@ -1,5 +1,5 @@
-using ALRATO.Events;
-using ALRATO.Managers;
+using FS.Events;
+using FS.Managers;
 using MatchThree.Events;
 using MatchThree.Grid.Models;
 using MatchThree.Models;

@@ -12,7 +12,7 @@ using MatchThree.Controllers;
 using MatchThree.Controllers.Grid;
 using MatchThree.Events;
 using MatchThree.Grid.Models;
-using MatchThree.Managers.AsyncMatcher;
+using MatchThree.Managers;
 using MatchThree.UI;
 using UnityEngine;
 
@@ -442,7 +442,7 @@ namespace MatchThree.Models
 
             matchState = MatchState.RUNNING;
             lastHintTime = Time.timeSinceLevelLoad;
-            asyncMatcher.DefaultMatchAsync(OnAsyncMatchEnd, delayedMatchesOverride: delayMatches);
+            asyncMatcher.DefaultMatchAsync(OnAsyncMatchEnd, shouldDelay: delayMatches);
         }
 
         public void MatchPowerUp(Cell.SpecialType powerUpType, Cell cellForPowerUp)
@@ -643,16 +643,16 @@ namespace MatchThree.Models
 
             // UP reads Y+1 and DOWN reads Y-1, so row indices grow upward.
             switch (strategy.SwapDirection.Heading) {
-                case Direction.UP_CODE:
+                case Direction.HEADING_UP:
                     MakeMove(matchInitiator.Position, cellModelsGrid.Grid2D[matchInitiator.X, matchInitiator.Y+1].Position);
                     break;
-                case Direction.DOWN_CODE:
+                case Direction.HEADING_DOWN:
                     MakeMove(matchInitiator.Position, cellModelsGrid.Grid2D[matchInitiator.X, matchInitiator.Y-1].Position);
                     break;
-                case Direction.LEFT_CODE:
+                case Direction.HEADING_LEFT:
                     MakeMove(matchInitiator.Position, cellModelsGrid.Grid2D[matchInitiator.X-1, matchInitiator.Y].Position);
                     break;
-                case Direction.RIGHT_CODE:
+                case Direction.HEADING_RIGHT:
                     MakeMove(matchInitiator.Position, cellModelsGrid.Grid2D[matchInitiator.X+1, matchInitiator.Y].Position);
                     break;
             }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using MatchThree.Boards.Models;
-using MatchThree.Configs;
 
 namespace MatchThree.Models
 {

@@ -1,5 +1,5 @@
 using System;
-using ALRATO.Controllers;
+using FS.Controllers;
 using GoogleMobileAds.Api;
 using MatchThree.Ads.Controllers;
 using MatchThree.Controllers;

@@ -1,4 +1,4 @@
-using ALRATO.Controllers;
+using FS.Controllers;
 using MatchThree.Ads.Controllers;
 using MatchThree.Controllers;
 using MatchThree.UI.Events;
@@ -162,7 +162,7 @@ namespace MatchThree.Ads.Managers
             {
                 placementToActiveState.Add(placement, isShowing);
             }
-            ALRATO.Events.EventManager.FireEvent(new AdToggledEvent(isShowing, placement));
+            FS.Events.EventManager.FireEvent(new AdToggledEvent(isShowing, placement));
             // A banner does not pause the level or mute the music; only full-screen ads do.
             if (placement.Equals(AdsController.AdPlacement.MAIN_BANNER))
             {

@@ -1,7 +1,8 @@
 using AudienceNetwork;
 using AudienceNetwork.Utility;
-using ALRATO.Controllers;
+using FS.Controllers;
 using MatchThree.Ads.Controllers;
+using MatchThree.Controllers;
 using System;
 using UnityEngine;
 

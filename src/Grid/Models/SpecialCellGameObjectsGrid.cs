@@ -3,7 +3,6 @@ using MatchThree.Grid.Matchers;
 using MatchThree.Grid.Models;
 using MatchThree.Models;
 using MatchThree.Models.Factories;
-using MatchThree.Models.IO.LevelCreator;
 using MatchThree.UI.Behaviours;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using ALRATO.Controllers;
+using FS.Controllers;
 using MatchThree.Managers;
 namespace MatchThree.LocalizedTMProText.Controllers
 {

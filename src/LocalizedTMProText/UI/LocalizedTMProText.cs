@@ -1,6 +1,6 @@
 namespace MatchThree.LocalizedTMProText.UI
 {
-    using ALRATO.Controllers;
+    using FS.Controllers;
     using MatchThree.LocalizedTMProText.Controllers;
     using TMPro;
     using UnityEngine;

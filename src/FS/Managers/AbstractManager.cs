@@ -1,0 +1,6 @@
+namespace FS.Managers
+{
+    public abstract class AbstractManager
+    {
+    }
+}
