@@ -11,6 +11,14 @@ namespace MatchThree.Controllers
         [SerializeField]
         private GameObject fbLogoutPanel;
 
+        private void Start()
+        {
+            // FacebookController invokes both without a null check. Nothing is shown while the
+            // login runs, and after a refused login the logged-out menu simply stays as it is.
+            FacebookController.Instance.onLoginStart = delegate { };
+            FacebookController.Instance.onLoginFail = delegate { };
+        }
+
         public void SetLogoutPanelActive(bool active)
         {
             fbLogoutPanel.SetActive(active);

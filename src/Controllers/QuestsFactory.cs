@@ -102,19 +102,25 @@ namespace MatchThree.Controllers
             string[] ts = types == null ? data.Types : types.ToArray();
             string type = ts[Random.Range(0, ts.Length)];
             int target = Random.Range(data.TargetRange.x, data.TargetRange.y);
-            // The chosen type decides the quest class: "star" and "circle" are deliveries,
-            // "Frozen" and "Blocked" are special-cell quests, and anything else is a plain
-            // cell-type quest.
+            return CreateTypeQuest(type, target, data.Reward, data.Difficulty);
+        }
+
+        /// <summary>
+        /// The type decides the quest class: "star" and "circle" are deliveries, "Frozen" and
+        /// "Blocked" are special-cell quests, and anything else is a plain cell-type quest.
+        /// </summary>
+        public static TypeQuest CreateTypeQuest(string type, int target, int reward, Quest.Difficulty difficulty)
+        {
             switch (type)
             {
                 case "star":
                 case "circle":
-                    return new DeliveryQuest(type, target, data.Reward, data.Difficulty);
+                    return new DeliveryQuest(type, target, reward, difficulty);
                 case "Frozen":
                 case "Blocked":
-                    return new CellSpecialTypeQuest(type, target, data.Reward, data.Difficulty);
+                    return new CellSpecialTypeQuest(type, target, reward, difficulty);
                 default:
-                    return new CellTypeQuest(type, target, data.Reward, data.Difficulty);
+                    return new CellTypeQuest(type, target, reward, difficulty);
             }
         }
 

@@ -43,9 +43,10 @@ namespace MatchThree.UI.Behaviours
         private Action<SpecialCellMatchedEvent> onSpecialCellMatch;
 
         /// <summary>
-        /// Keeping a coherent map of quest types to quests, for performance.
+        /// Keeping a coherent map of quest types to quests, for performance. Case is ignored so
+        /// the quest type "Frozen" meets the cell type "frozen".
         /// </summary>
-        private Dictionary<string, Quest> typeToQuestMap = new Dictionary<string, Quest>();
+        private Dictionary<string, Quest> typeToQuestMap = new Dictionary<string, Quest>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// Keeping a coherent map of quest types to UIs, for performance.

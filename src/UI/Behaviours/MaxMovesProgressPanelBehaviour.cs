@@ -20,8 +20,8 @@ namespace MatchThree.UI.Behaviours
 
         public override void InitUI(LevelData data)
         {
-            // The callback passed here does nothing; finishing is handled by OnComplete.
-            levelProgressManager = new MaxMovesProgressManager(data.AmtTillEndCondition, delegate { });
+            // Each counted move checks for the end of the moves; finishing is handled by OnComplete.
+            levelProgressManager = new MaxMovesProgressManager(data.AmtTillEndCondition, () => StartCoroutine(OnProgress()));
 
             isDirty = true;
         }
@@ -47,9 +47,9 @@ namespace MatchThree.UI.Behaviours
                     AbstractController<LevelController>.Instance.SetContinuePanelActive(true, OnComplete);
                     hasDisplayedContinuePanel = true;
 
-                    // Waits a frame so the continue panel is open before OnComplete below can
-                    // finish the level.
-                    yield return null;
+                    // The panel's close runs OnComplete, which finishes the level unless moves
+                    // were refunded.
+                    yield break;
                 }
                 else if (RemainingProgress <= 5.0f 
                     && !questsCompleted 

@@ -1,0 +1,20 @@
+// Stand-in for Unity's UI event system interfaces (UnityEngine.EventSystems); the host calls the handlers directly.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+
+    /// <summary>A pointer event in screen pixels; the host fills it in.</summary>
+    public class PointerEventData
+    {
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public Camera pressEventCamera { get; set; }
+    }
+}
