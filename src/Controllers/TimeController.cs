@@ -52,6 +52,9 @@ namespace MatchThree.Controllers
         /// </summary>
         IEnumerator Timer()
         {
+            // The timer starts with the level, before the board is built in its own Start, so the
+            // first check waits a frame.
+            yield return null;
             while(true)
             {
                 if(ShouldTick())

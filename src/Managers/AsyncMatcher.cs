@@ -142,7 +142,8 @@ namespace MatchThree.Managers
     public void Stop()
     {
       isRunning = false;
-      matchThread.Abort();
+      // The loop ends on isRunning within one sleep; Thread.Abort throws on .NET.
+      matchThread.Join();
     }
 
     private void AddTask(MatchTask task)

@@ -38,7 +38,7 @@ namespace MatchThree.Grid.Models
         public void UpdateCell(int col, int row)
         {
             DeleteItem(col, row);
-            CreateItem(col, row);
+            grid[col, row] = CreateItem(col, row);
         }
 
         protected override void DeleteItem(int col, int row)
