@@ -157,6 +157,7 @@ namespace MatchThree.Controllers
                 Vector2 where = MatchGridController.Instance.Grid.CellToWorldPosition(initiator);
                 Color32 color = ColorConfig.Instance.GetTypeColor(initiator.Type);
 
+                Score += total;
                 ShowScore(where, total, color);
 
                 // Only strategy type id 0 feeds the streak, which DisplayStreak reads and clears
@@ -165,8 +166,6 @@ namespace MatchThree.Controllers
                 {
                     CurrentStreak += total;
                 }
-
-                Score += total;
             };
 
             specialCellMatched = (evnt) =>
@@ -197,8 +196,6 @@ namespace MatchThree.Controllers
                 return;
             }
 
-            // This runs before the caller adds the points, so the label shows the score from
-            // before this match.
             scoreText.text = currentScore.ToString();
 
             if (HasProgress())

@@ -5,7 +5,8 @@ namespace FS.Events
 {
     /// <summary>
     /// Event bus keyed by event type. Handlers run synchronously in subscription order over a
-    /// snapshot, so a handler may fire, subscribe or unsubscribe while it runs.
+    /// snapshot, so a handler may fire, subscribe or unsubscribe while it runs. A null handler
+    /// changes nothing.
     /// </summary>
     public static class EventManager
     {
@@ -13,10 +14,6 @@ namespace FS.Events
 
         public static void Subscribe<T>(Action<T> handler) where T : Event
         {
-            if (handler == null)
-            {
-                return;
-            }
             lock (handlers)
             {
                 handlers.TryGetValue(typeof(T), out Delegate current);
@@ -28,7 +25,7 @@ namespace FS.Events
         {
             lock (handlers)
             {
-                if (handler != null && handlers.TryGetValue(typeof(T), out Delegate current))
+                if (handlers.TryGetValue(typeof(T), out Delegate current))
                 {
                     handlers[typeof(T)] = Delegate.Remove(current, handler);
                 }
