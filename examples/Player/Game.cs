@@ -27,6 +27,7 @@ namespace MatchThree.Player
     {
         private static readonly FieldInfo SceneLoading = typeof(SceneController).GetField("isLoading", BindingFlags.Instance | BindingFlags.NonPublic);
         private readonly StringBuilder output = new StringBuilder();
+        private readonly Dictionary<AudioSource, int> heard = new Dictionary<AudioSource, int>();
         private bool sceneActivated;
 
         /// <summary>True after quit (or Application.Quit); the match thread has been told to stop.</summary>
@@ -210,8 +211,9 @@ namespace MatchThree.Player
         // ------------------------------------------------------------ the screen
 
         /// <summary>The scene; the board as rows of cell types, top row first ("frozen:red" is ice over a red
-        /// cell, "*" marks a hint, "." no cell); then every visible text and named image, one line per holder
-        /// (a button or an image with children, else the parent: "Name: text [sprite] [bar 40%]"); then what OnGUI drew.</summary>
+        /// cell, "red|", "red-" and "red+" are column, row and both-axis power-ups, "*" marks a hint, "." no cell);
+        /// then every visible text and named image, one line per holder
+        /// (a button or an image with children, else the parent: "Name: text [sprite] [bar 40%]"); then what OnGUI drew, the alerts, sounds played since the last screen and the music playing.</summary>
         public string Screen()
         {
             var sb = new StringBuilder("== ").Append(EngineHost.ActiveSceneName).Append(" ==\n");
@@ -237,14 +239,25 @@ namespace MatchThree.Player
             }
             foreach (var line in lines) sb.Append(line.Key.name).Append(": ").Append(string.Join(" ", line.Value)).Append('\n');
             foreach (var label in EngineHost.GuiLabels) sb.Append("gui: ").Append(label).Append('\n');
+            foreach (var alert in AlertWatch.Seen) sb.Append("alert: ").Append(alert).Append('\n');
+            AlertWatch.Seen.Clear();
+            // What the (unmuted) speakers gave out since the last screen, and the music that keeps playing.
+            var sources = Find<AudioSource>().ToList();
+            var sounds = sources.Where(a => !a.loop && !a.mute).SelectMany(a => a.Played.Skip(heard.TryGetValue(a, out var n) ? n : 0)).ToList();
+            foreach (var a in sources) heard[a] = a.Played.Count;
+            if (sounds.Count > 0) sb.Append("sound: ").Append(string.Join(" ", sounds.Select(c => c.name))).Append('\n');
+            foreach (var a in sources.Where(a => a.loop && a.isPlaying && !a.mute)) sb.Append("music: ").Append(a.clip.name).Append('\n');
             return sb.ToString();
         }
+
+        /// <summary>By special type id: none, column, row, both axes, colour (the cell's type is "colored"), area.</summary>
+        private static readonly string[] PowerUpMarks = { "", "|", "-", "+", "", "" };
 
         private static string Cell(CompoundGrid grid, int col, int row)
         {
             var cell = grid.CellModelsGrid.Grid2D[col, row];
             var special = grid.SpecialCellModelsGrid.Grid2D[col, row];
-            var s = cell == null ? "." : cell.Type;
+            var s = cell == null ? "." : cell.Type + PowerUpMarks[cell.CellSpecialType.Type];
             if (special != null && special.IsAlive) s = cell == null ? special.Type : special.Type + ":" + s;
             var view = cell == null ? null : grid.GetGameObjectBehaviour(new Position(col, row));
             return view != null && view.GetComponent<Animator>()?.playingState == "Hint" ? s + "*" : s;

@@ -30,15 +30,15 @@ namespace MatchThree.Player
         private static AudioClip Clip(string name) => new AudioClip { name = name };
 
         /// <summary>The boot root, built once; SceneController keeps it (and so all of these) across loads.
-        /// ScreenController wakes before ThreadController; MovableObjectsController, ObjectPool and
-        /// FadeController before SceneController, whose Awake starts the preload.</summary>
+        /// GameDataController (the saved battery saver) wakes before ScreenController, and it before ThreadController;
+        /// MovableObjectsController, ObjectPool and FadeController before SceneController, whose Awake starts the preload.</summary>
         public static void Boot()
         {
             var root = Go("Boot");
+            Add<GameDataController>(root);
             Add<ScreenController>(root);
             Add<ThreadController>(root);
             Add<MovableObjectsController>(root);
-            Add<GameDataController>(root);
             Add<MatchThreeProductSettings>(root, "products", new object[] {
                 new object[] { "productId", "starter_pack", "price", 0.99f, "gold", 500, "powerUps", 3 },
                 new object[] { "productId", "booster_pack", "price", 2.99f, "gold", 1500, "powerUps", 5 },
@@ -135,7 +135,8 @@ namespace MatchThree.Player
             Pool(T.HORIZONTAL_MATCH_TRAIL, 5, With<MatchTrailBehaviour>("HorizontalTrail", "direction", "HORIZONTAL"));
             Pool(T.BOMB_MATCH_TRAIL, 5, With<MatchBombTrailBehaviour>("BombTrail"));
             Pool(T.CELL_TYPE_MATCH_TRAIL, 5, With<MatchTypeTrailBehaviour>("TypeTrail"));
-            var floating = With<FloatingTextBehaviour>("FloatingText");
+            // The points rise two cells in about a second while they fade.
+            var floating = With<FloatingTextBehaviour>("FloatingText", "speed", 2f, "speedVariation", 0.5f);
             var text = Go("Text", floating);
             text.AddComponent<TextMeshPro>();
             text.AddComponent<FadingTextBehaviour>();
@@ -346,6 +347,7 @@ namespace MatchThree.Player
             {
                 var t = Text(alerts, name);
                 t.gameObject.SetActive(false);
+                t.gameObject.AddComponent<AlertWatch>();
                 return t.gameObject.AddComponent<HintTextBehaviour>();
             }
             DisappearingTextBehaviour Caption(GameObject parent, string name, string text, string code = null)
@@ -492,5 +494,21 @@ namespace MatchThree.Player
         {
             if (state == "hide") gameObject.SetActive(false);
         }
+    }
+
+    /// <summary>The player's eye on an alert that floats away within seconds: each text it shows is kept
+    /// for the next screen printed.</summary>
+    internal sealed class AlertWatch : MonoBehaviour
+    {
+        public static readonly List<string> Seen = new List<string>();
+        private string shown;
+
+        private void Update()
+        {
+            var text = GetComponent<TMP_Text>().text;
+            if (text != shown) Seen.Add(shown = text);
+        }
+
+        private void OnDisable() => shown = null;
     }
 }

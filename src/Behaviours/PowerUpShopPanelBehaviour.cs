@@ -58,6 +58,7 @@ namespace MatchThree.Behaviours {
                     // of the power-up.
                     if (gold >= conf.powerUpPrice) {
                         GameDataController.Instance.AquireGold(-conf.powerUpPrice);
+                        this.gold.text = GameDataController.Instance.Gold.ToString();
                         GameDataController.Instance.AquirePowerUp(targetPowerUp, 3);
                         AudioController.Instance.PlayPurchaseSuccess();
                         purchaseSuccessful.SetActive(true);

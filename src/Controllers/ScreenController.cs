@@ -13,9 +13,9 @@ namespace MatchThree.Controllers
 
         public void UpdateScale()
         {
-            // Caps the frame rate at 60 for the whole session, since this object is kept across
-            // scenes.
-            Application.targetFrameRate = 60;
+            // Sets the frame rate for the whole session, since this object is kept across scenes:
+            // 60, or the battery saver's 30 (also after the saver is toggled, which calls this).
+            Application.targetFrameRate = GameDataController.Instance.IsInBatterySave ? 30 : 60;
         }
     }
 }

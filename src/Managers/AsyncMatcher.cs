@@ -490,7 +490,8 @@ namespace MatchThree.Managers
 
       List<Cell> res = new List<Cell>();
       res.AddRange(verticalMatch.Matches);
-      res.AddRange(horizontalMatch.Matches);
+      // The target lies on both axes; it is listed once.
+      res.AddRange(horizontalMatch.Matches.FindAll(cell => !cell.Equals(target)));
 
       MatchInfo<Cell> matchInfo = new MatchInfo<Cell>(strategy, target, new List<Cell>(res));
       return matchInfo;

@@ -1,5 +1,6 @@
 // Stand-in for the Audience Network ads SDK (AudienceNetwork, AudienceNetwork.Utility): no ad
 // network is reached, so ads never fill and no callback runs, unless a test sets AdSettings.TestFill.
+using System.Collections;
 using UnityEngine;
 
 namespace AudienceNetwork
@@ -78,9 +79,10 @@ namespace AudienceNetwork
         public FBAdViewBridgeErrorCallback RewardedVideoAdDidFailWithError;
 
         private bool loaded;
+        private GameObject dock;
 
         public RewardedVideoAd(string placementId) { }
-        public void Register(GameObject gameObject) { }
+        public void Register(GameObject gameObject) { dock = gameObject; }
 
         public void LoadAd()
         {
@@ -98,9 +100,16 @@ namespace AudienceNetwork
                 return false;
             }
             loaded = false;
+            // As the SDK does, the video plays after Show returns and reports back on a later frame.
+            dock.GetComponent<MonoBehaviour>().StartCoroutine(Played());
+            return true;
+        }
+
+        private IEnumerator Played()
+        {
+            yield return null;
             RewardedVideoAdComplete?.Invoke();
             RewardedVideoAdDidClose?.Invoke();
-            return true;
         }
 
         public void Dispose() { }

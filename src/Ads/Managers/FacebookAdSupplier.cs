@@ -111,14 +111,14 @@ namespace MatchThree.Ads.Managers
                 OnAdToggle(false, placement);
             };
             // The reward callback fires only on completion, not on close, so skipping the video
-            // gives no reward.
+            // gives no reward. It is paid before the toggle, which closes the continue panel.
             rewardedVideoAd.RewardedVideoAdComplete = () =>
             {
-                OnAdToggle(false, placement);
                 if (this.onRewardVideoComplete != null)
                 {
                     this.onRewardVideoComplete();
                 }
+                OnAdToggle(false, placement);
             };
             rewardedVideoAd.LoadAd();
 

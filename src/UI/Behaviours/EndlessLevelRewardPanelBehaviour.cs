@@ -86,9 +86,8 @@ namespace MatchThree.UI.Behaviours
         {
             for (int i = 0; i < stars.Length; i++)
             {
-                // Stars up to and including the difficulty index are lit, so the lowest difficulty
-                // lights one.
-                stars[i].SetActive(i <= (int)DifficultyController.Instance.Difficulty);
+                // One star per difficulty step, as on the level's difficulty bar: EASY (1) lights one.
+                stars[i].SetActive(i < (int)DifficultyController.Instance.Difficulty);
             }
 
             yield return FS.Coroutines.Utils.Yielder.Get(logicDelay);

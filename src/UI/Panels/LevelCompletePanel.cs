@@ -75,12 +75,12 @@ namespace MatchThree.UI.Panels
 
             starsEarnedPreviously = AbstractController<GameDataController>.Instance.GetStars(level);
 
+            // Keeps the better stars and the better score, so a higher score with equal stars is
+            // saved as well.
+            AbstractController<GameDataController>.Instance.UpdateLevelData(level, starCount, AbstractController<ScoreController>.Instance.Score);
+
             if (starsEarnedPreviously < starCount)
             {
-                // Saved only when the star count goes up; a replay with equal or fewer stars
-                // leaves the stored score untouched.
-                AbstractController<GameDataController>.Instance.UpdateLevelData(level, starCount, AbstractController<ScoreController>.Instance.Score);
-
                 // Check if we gained additional starCounts with the last round.
                 // Get gold for the stars earned for the first time
                 foreach (var data in AbstractController<LevelController>.Instance.starsToGoldRatios)
