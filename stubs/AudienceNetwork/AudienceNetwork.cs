@@ -14,7 +14,7 @@ namespace AudienceNetwork
         public static bool TestFill;
     }
 
-    public enum AdSize { BANNER_HEIGHT_50, BANNER_HEIGHT_90 }
+    public enum AdSize { BANNER_HEIGHT_50 }
 
     public class AdView
     {

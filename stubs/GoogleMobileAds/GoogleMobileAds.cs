@@ -4,7 +4,7 @@ using System;
 
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdSize
     {
@@ -13,12 +13,10 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public double Amount;
     }
 
     public class AdFailedToLoadEventArgs : EventArgs
     {
-        public string Message;
     }
 
     public class AdRequest

@@ -20,7 +20,7 @@ namespace UnityEngine
         private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<Type, bool> plainCache = new Dictionary<Type, bool>();
 
-        internal static Object Instantiate(Object original, Transform parent)
+        internal static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var source = original as GameObject ?? (original as Component)?.gameObject;
@@ -37,7 +37,6 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component from) CopyFields(from, pair.Value, map);
-            if (parent != null) root.transform.SetParent(parent, false);
             root.SetActive(source.activeSelfFlag);
             return original is Component c ? map[c] : root;
         }

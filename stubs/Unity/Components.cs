@@ -12,10 +12,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly string m_Text;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_Text = text ?? ""; }
         public string text => m_Text;
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(m_Text);
         public override string ToString() => m_Text;
     }
 
@@ -23,7 +21,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
         public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
-        public Vector2 GetTextureOffset(string name) => offsets.TryGetValue(name, out var v) ? v : Vector2.zero;
     }
 
     public class ScriptableObject : Object { }
@@ -31,11 +28,9 @@ namespace UnityEngine
     /// <summary>Orthographic camera; aspect comes from Screen. Camera.main is the first live, active, enabled camera.</summary>
     public sealed class Camera : Behaviour
     {
-        [SerializeField] private bool m_Orthographic = true;
         [SerializeField] private float m_OrthographicSize = 5f;
 
         public static Camera main => EngineHost.MainCamera();
-        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float aspect => (float)Screen.width / Screen.height;
 
@@ -83,7 +78,6 @@ namespace UnityEngine
         public string functionName;
         public string stringParameter;
 
-        public AnimationEvent() { }
         public AnimationEvent(string functionName, string stringParameter = null, float time = -1f)
         {
             this.functionName = functionName;
@@ -98,7 +92,6 @@ namespace UnityEngine
     {
         public float length { get; set; } = 0.25f;
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-        public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
     }
 
     /// <summary>
@@ -117,24 +110,14 @@ namespace UnityEngine
         private int nextEvent, generation;
         internal bool queued;
 
-        /// <summary>Host API: the clips this animator can play (shared with its copies).</summary>
-        public IReadOnlyList<AnimationClip> clips => m_Clips;
-
         /// <summary>Host API: the state whose clip is playing, or null.</summary>
         public string playingState => playing?.name;
 
         /// <summary>Host API: adds (or replaces) the clip for a state.</summary>
-        public AnimationClip AddClip(string state, float length, params AnimationEvent[] events)
+        public void AddClip(string state, float length, params AnimationEvent[] events)
         {
             var clip = new AnimationClip { name = state, length = length, events = events ?? new AnimationEvent[0] };
-            AddClip(clip);
-            return clip;
-        }
-
-        /// <summary>Host API: adds (or replaces) a clip; the same clip may be shared by several animators.</summary>
-        public void AddClip(AnimationClip clip)
-        {
-            m_Clips.RemoveAll(c => c == null || c.name == clip.name);
+            m_Clips.RemoveAll(c => c == null || c.name == state);
             m_Clips.Add(clip);
         }
 
@@ -154,8 +137,6 @@ namespace UnityEngine
                 EngineHost.animators.Add(this);
             }
         }
-
-        public void ResetTrigger(string name) { }
 
         /// <summary>Returns to the default state: the playing clip stops and its remaining events are dropped.</summary>
         public void Rebind() => Cancel();
@@ -200,7 +181,6 @@ namespace UnityEngine
     /// <summary>Animator state callbacks (nothing in this player calls them).</summary>
     public class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
@@ -210,13 +190,11 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_Clip;
         [SerializeField] private bool m_Loop;
         [SerializeField] private bool m_Mute;
-        [SerializeField] private float m_Volume = 1f;
 
         public AudioClip clip { get => m_Clip; set => m_Clip = value; }
         public bool loop { get => m_Loop; set => m_Loop = value; }
         public bool mute { get => m_Mute; set => m_Mute = value; }
-        public float volume { get => m_Volume; set => m_Volume = value; }
-        /// <summary>True from Play() (or UnPause) until Stop() or Pause().</summary>
+        /// <summary>True from Play() until Stop().</summary>
         public bool isPlaying { get; private set; }
 
         /// <summary>Host API: every clip passed to Play() or PlayOneShot(), in order.</summary>
@@ -229,16 +207,12 @@ namespace UnityEngine
         }
 
         public void PlayOneShot(AudioClip clip) => Played.Add(clip);
-        public void PlayOneShot(AudioClip clip, float volumeScale) => Played.Add(clip);
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void UnPause() => isPlaying = m_Clip != null;
     }
 
     public sealed class ParticleSystem : Component
     {
         public void Play() { }
-        public void Stop() { }
     }
 
     public class Renderer : Component
@@ -247,13 +221,7 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
     }
 
-    public sealed class SpriteRenderer : Renderer
-    {
-        [SerializeField] private Sprite m_Sprite;
-        [SerializeField] private Color m_Color = Color.white;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
-    }
+    public sealed class SpriteRenderer : Renderer { }
 
     public sealed class BoxCollider2D : Behaviour
     {

@@ -13,7 +13,7 @@ namespace UnityEngine
     /// Drives the stand-in engine. Not part of Unity: the Player program and the tests call it.
     /// A frame (Frame()) runs, in order: time += 1/60 s; scene-load progress and activation; pending Starts;
     /// Update; coroutines (null, WaitForSeconds, nested enumerators, handles); due animation events; OnGUI
-    /// (GuiLabels is refilled); WaitForEndOfFrame coroutines; Object.Destroy requests.
+    /// (GuiLabels is refilled); WaitForEndOfFrame coroutines.
     /// </summary>
     public static class EngineHost
     {
@@ -34,7 +34,6 @@ namespace UnityEngine
         private static List<Coroutine> endOfFrame = new List<Coroutine>();
         private static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
         private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        private static readonly List<Object> destroyQueue = new List<Object>();
         private static readonly List<string> guiLabels = new List<string>();
         private static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         private static int batchDepth;
@@ -57,11 +56,10 @@ namespace UnityEngine
         }
 
         /// <summary>The folder Resources.Load reads (default: "Resources" next to the running program).</summary>
-        public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        internal static readonly string ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-        public static int ScreenWidth { get; set; } = 1080;
-        public static int ScreenHeight { get; set; } = 1920;
-        public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public const int ScreenWidth = 1080;
+        public const int ScreenHeight = 1920;
         public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
 
         /// <summary>Set by Application.Quit().</summary>
@@ -133,34 +131,24 @@ namespace UnityEngine
         internal static bool KeyUp(KeyCode key) => keysUp.Contains(key);
 
         /// <summary>Sends OnApplicationQuit to every live script that has awoken.</summary>
-        public static void Quit() => Broadcast("OnApplicationQuit", null);
-
-        /// <summary>Sends OnApplicationPause(paused) to every live script that has awoken.</summary>
-        public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", new object[] { paused });
-
-        private static void Broadcast(string message, object[] args)
+        public static void Quit()
         {
             foreach (var go in objects.ToArray())
             {
                 if (go.destroyed || go.isPrefab) continue;
                 foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed)
-                    {
-                        var m = Messages.Of(mb.GetType());
-                        Call(mb, args == null ? m.OnApplicationQuit : m.OnApplicationPause, args);
-                    }
+                    if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Call(mb, Messages.Of(mb.GetType()).OnApplicationQuit);
             }
         }
 
         /// <summary>For tests: destroys every object (scene, DontDestroyOnLoad and prefabs), sending OnDisable and
         /// OnDestroy to scripts that had them due; forgets scenes, loads, coroutines, touches, keys and GUI labels;
-        /// resets time, Screen, Application settings (targetFrameRate -1, quit flag, reachability, language) and
-        /// Random. PlayerPrefs, DataPath, ResourcesPath and Log are kept.</summary>
+        /// resets time, Application settings (targetFrameRate -1, quit flag, language) and
+        /// Random. PlayerPrefs, DataPath and Log are kept.</summary>
         public static void Reset()
         {
             batchDepth = 0;
-            destroyQueue.Clear();
-            DestroyObjects(objects.Where(g => !g.destroyed).ToList(), true);
+            DestroyObjects(objects.Where(g => !g.destroyed).ToList());
             objects.Clear(); updaters.Clear(); guis.Clear(); coroutines.Clear(); cameras.Clear();
             loads.Clear(); scenes.Clear(); guiLabels.Clear(); pendingKeys.Clear(); keysUp.Clear();
             startQueue = new List<MonoBehaviour>(); pendingAwake = new List<MonoBehaviour>();
@@ -169,9 +157,7 @@ namespace UnityEngine
             time = 0; levelLoadTime = 0; frame = 0; activeScene = ""; inFrame = false; needsCompact = false;
             Application.targetFrameRate = -1;
             QuitRequested = false;
-            InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SystemLanguage = SystemLanguage.English;
-            ScreenWidth = 1080; ScreenHeight = 1920;
             Random.ResetState();
         }
 
@@ -196,12 +182,6 @@ namespace UnityEngine
                 RunEndOfFrame();
             }
             finally { inFrame = false; }
-            if (destroyQueue.Count > 0)
-            {
-                var list = destroyQueue.ToArray();
-                destroyQueue.Clear();
-                foreach (var o in list) DestroyNow(o);
-            }
             if (needsCompact) Compact();
         }
 
@@ -423,56 +403,20 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyLater(Object obj)
-        {
-            if (obj == null) return;
-            if (inFrame) { if (!destroyQueue.Contains(obj)) destroyQueue.Add(obj); }
-            else DestroyNow(obj);
-        }
-
-        private static void DestroyNow(Object obj)
-        {
-            if (obj == null) return;
-            switch (obj)
-            {
-                case GameObject go:
-                    DestroyObjects(Subtree(go).ToList(), true);
-                    break;
-                case Transform t:
-                    Debug.LogError("Destroying the transform component is not allowed; destroy its GameObject.");
-                    break;
-                case Component c:
-                    if (c is MonoBehaviour mb)
-                    {
-                        if (mb.enabledState) { mb.enabledState = false; Call(mb, Messages.Of(mb.GetType()).OnDisable); }
-                        if (mb.awoken) Call(mb, Messages.Of(mb.GetType()).OnDestroy);
-                    }
-                    Kill(c);
-                    c.m_GameObject.components.Remove(c);
-                    break;
-                default:
-                    obj.destroyed = true;
-                    break;
-            }
-        }
-
         /// <summary>OnDisable for all, then OnDestroy for all that had awoken, then every object becomes fake null.</summary>
-        private static void DestroyObjects(List<GameObject> nodes, bool messages)
+        private static void DestroyObjects(List<GameObject> nodes)
         {
-            if (messages)
-            {
-                foreach (var n in nodes)
-                    foreach (var c in n.components.ToArray())
-                        if (c is MonoBehaviour mb && !mb.destroyed && mb.enabledState)
-                        {
-                            mb.enabledState = false;
-                            Call(mb, Messages.Of(mb.GetType()).OnDisable);
-                        }
-                foreach (var n in nodes)
-                    foreach (var c in n.components.ToArray())
-                        if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken)
-                            Call(mb, Messages.Of(mb.GetType()).OnDestroy);
-            }
+            foreach (var n in nodes)
+                foreach (var c in n.components.ToArray())
+                    if (c is MonoBehaviour mb && !mb.destroyed && mb.enabledState)
+                    {
+                        mb.enabledState = false;
+                        Call(mb, Messages.Of(mb.GetType()).OnDisable);
+                    }
+            foreach (var n in nodes)
+                foreach (var c in n.components.ToArray())
+                    if (c is MonoBehaviour mb && !mb.destroyed && mb.awoken)
+                        Call(mb, Messages.Of(mb.GetType()).OnDestroy);
             foreach (var n in nodes)
             {
                 foreach (var c in n.components) Kill(c);
@@ -528,7 +472,7 @@ namespace UnityEngine
         private static void ActivateScene(string name, bool rethrow)
         {
             var build = scenes[name];
-            DestroyObjects(objects.Where(g => !g.destroyed && !g.persistent && !g.isPrefab).ToList(), true);
+            DestroyObjects(objects.Where(g => !g.destroyed && !g.persistent && !g.isPrefab).ToList());
             Compact();
             activeScene = name;
             levelLoadTime = time;
@@ -661,7 +605,7 @@ namespace UnityEngine
         private sealed class Messages
         {
             private static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
-            public MethodInfo Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnGUI, OnApplicationQuit, OnApplicationPause;
+            public MethodInfo Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnGUI, OnApplicationQuit;
 
             public static Messages Of(Type t)
             {
@@ -671,19 +615,18 @@ namespace UnityEngine
                     Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), Start = Find(t, "Start"),
                     Update = Find(t, "Update"), OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy"),
                     OnGUI = Find(t, "OnGUI"), OnApplicationQuit = Find(t, "OnApplicationQuit"),
-                    OnApplicationPause = Find(t, "OnApplicationPause", typeof(bool)),
                 };
                 cache[t] = m;
                 return m;
             }
 
-            /// <summary>The most derived instance method of that name and signature, any visibility.</summary>
-            private static MethodInfo Find(Type t, string name, params Type[] args)
+            /// <summary>The most derived parameterless instance method of that name, any visibility.</summary>
+            private static MethodInfo Find(Type t, string name)
             {
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
                 for (; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
                 {
-                    var mi = t.GetMethod(name, flags, null, args, null);
+                    var mi = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
                     if (mi != null && !mi.IsGenericMethodDefinition) return mi;
                 }
                 return null;

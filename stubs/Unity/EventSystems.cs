@@ -1,13 +1,11 @@
 // Stand-in for Unity's UI event system interfaces (UnityEngine.EventSystems); the host calls the handlers directly.
 namespace UnityEngine.EventSystems
 {
-    public interface IEventSystemHandler { }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
 
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-
-    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 
     /// <summary>A pointer event in screen pixels; the host fills it in.</summary>
     public class PointerEventData

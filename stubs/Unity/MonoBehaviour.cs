@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     /// <summary>A game script. Its Unity messages (Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnGUI,
-    /// OnApplicationQuit, OnApplicationPause) are found by reflection and called by EngineHost.</summary>
+    /// OnApplicationQuit) are found by reflection and called by EngineHost.</summary>
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, enabledState, started, startQueued, pendingAwake;
@@ -32,8 +32,6 @@ namespace UnityEngine
         {
             foreach (var c in coroutines.ToArray()) EngineHost.StopCoroutine(c);
         }
-
-        public static void print(object message) => Debug.Log(message);
 
         internal override void OnActivated() => EngineHost.Activate(this);
         internal override void OnDeactivated() => EngineHost.Deactivate(this);

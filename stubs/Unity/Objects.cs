@@ -16,7 +16,7 @@ namespace UnityEngine
         public virtual string name { get => m_Name; set => m_Name = value; }
         public int GetInstanceID() => id;
 
-        /// <summary>Unity's equality: an object destroyed by a scene unload (or Destroy) equals null.</summary>
+        /// <summary>Unity's equality: an object destroyed by a scene unload equals null.</summary>
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a.destroyed, bNull = b is null || b.destroyed;
@@ -25,7 +25,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => o != null;
         public override bool Equals(object other) => ReferenceEquals(this, other) || (other is null && destroyed);
         public override int GetHashCode() => id;
         public override string ToString() => $"{name} ({GetType().Name})";
@@ -39,15 +38,10 @@ namespace UnityEngine
         }
 
         /// <summary>Deep copy of a GameObject hierarchy (or of the hierarchy holding a component); see Cloner.</summary>
-        public static Object Instantiate(Object original) => Cloner.Instantiate(original, null);
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent);
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original);
 
         /// <summary>Keeps the target's whole root GameObject across scene loads.</summary>
         public static void DontDestroyOnLoad(Object target) => EngineHost.MarkPersistent(target);
-
-        /// <summary>Destroys a GameObject (with its children) or a component at the end of the frame.</summary>
-        public static void Destroy(Object obj) => EngineHost.DestroyLater(obj);
     }
 
     public sealed class GameObject : Object
@@ -60,19 +54,12 @@ namespace UnityEngine
         internal bool isPrefab;    // a prefab asset: outside every scene, never messaged
         private Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
             m_Transform = new Transform();
             Attach(m_Transform);
             EngineHost.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public GameObject gameObject => this;
@@ -123,19 +110,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (c is T t) return t;
             return default;
-        }
-
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (var c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
         }
 
         /// <summary>Self first, then children depth-first in order; inactive objects are skipped unless includeInactive.</summary>
@@ -202,12 +176,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => m_GameObject.SendMessage(methodName, value);
 
         internal virtual void OnAttached() { }
         /// <summary>Its GameObject became active in the hierarchy (or it was added to an active one).</summary>
@@ -301,9 +272,7 @@ namespace UnityEngine
             EngineHost.ActiveChanged(go, was);
         }
 
-        public Transform root { get { var t = this; while (t.parent != null) t = t.parent; return t; } }
         public int childCount => m_GameObject.children.Count;
-        public Transform GetChild(int index) => m_GameObject.children[index].transform;
 
         /// <summary>A direct child by name; "a/b" walks down a path.</summary>
         public Transform Find(string n)
@@ -348,8 +317,6 @@ namespace UnityEngine
             get => localPosition;
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-
-        public Rect rect => new Rect(-m_SizeDelta.x / 2f, -m_SizeDelta.y / 2f, m_SizeDelta.x, m_SizeDelta.y);
 
         /// <summary>Bottom-left, top-left, top-right, bottom-right. A root Canvas is a screen-space
         /// overlay and covers the screen: (0,0), (0,h), (w,h), (w,0) in pixels.</summary>

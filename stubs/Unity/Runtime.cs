@@ -20,9 +20,7 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
-        public UnityException(string message, Exception inner) : base(message, inner) { }
     }
 
     /// <summary>Game time: a fixed 1/60 s per frame, advanced by EngineHost.Frame.</summary>
@@ -33,7 +31,6 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => (float)(EngineHost.time - EngineHost.levelLoadTime);
         /// <summary>Game time as well: runs are repeatable.</summary>
         public static float realtimeSinceStartup => (float)EngineHost.time;
-        public static int frameCount => EngineHost.frame;
     }
 
     /// <summary>Writes to EngineHost.Log (stderr by default). Safe on any thread.</summary>
@@ -43,7 +40,6 @@ namespace UnityEngine
 
         public static bool isDebugBuild => false;
         public static void Log(object message) => Write("Log", message);
-        public static void LogFormat(string format, params object[] args) => Write("Log", string.Format(format, args));
         public static void LogWarning(object message) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
         public static void LogException(Exception exception) => Write("Exception", exception);
@@ -60,9 +56,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public enum SystemLanguage
     {
@@ -77,9 +73,8 @@ namespace UnityEngine
         /// <summary>-1 by default, as in Unity.</summary>
         public static int targetFrameRate { get; set; } = -1;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform => false;
         public static SystemLanguage systemLanguage => EngineHost.SystemLanguage;
-        public static NetworkReachability internetReachability => EngineHost.InternetReachability;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath => EngineHost.DataPath;
         /// <summary>Sets EngineHost.QuitRequested; the host decides when to stop.</summary>
         public static void Quit() => EngineHost.QuitRequested = true;
@@ -92,9 +87,9 @@ namespace UnityEngine
         public static int height => EngineHost.ScreenHeight;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { Escape = 27 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved }
 
     /// <summary>One finger on the screen (pixels, origin bottom-left). The host builds these for EngineHost.SetTouches.</summary>
     public struct Touch
@@ -104,12 +99,10 @@ namespace UnityEngine
             this.fingerId = fingerId;
             this.position = position;
             this.phase = phase;
-            deltaPosition = Vector2.zero;
         }
 
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -117,7 +110,6 @@ namespace UnityEngine
     {
         public static int touchCount => EngineHost.touches.Length;
         public static Touch[] touches => (Touch[])EngineHost.touches.Clone();
-        public static Touch GetTouch(int index) => EngineHost.touches[index];
         /// <summary>True during the frame after EngineHost.PressKey(key).</summary>
         public static bool GetKeyUp(KeyCode key) => EngineHost.KeyUp(key);
     }
@@ -147,7 +139,6 @@ namespace UnityEngine
                             foreach (var p in doc.RootElement.EnumerateObject())
                             {
                                 if (p.Value.TryGetProperty("int", out var i)) values[p.Name] = i.GetInt32();
-                                else if (p.Value.TryGetProperty("float", out var f)) values[p.Name] = f.GetSingle();
                                 else if (p.Value.TryGetProperty("string", out var s)) values[p.Name] = s.GetString();
                             }
                 }
@@ -174,15 +165,10 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Get(key, defaultValue);
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, defaultValue);
         public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (gate) { if (Values.Remove(key)) Write(); } }
         public static void DeleteAll() { lock (gate) { Values.Clear(); Write(); } }
-        public static void Save() { lock (gate) Write(); }
 
         private static void Write()
         {
@@ -201,7 +187,6 @@ namespace UnityEngine
                             switch (kv.Value)
                             {
                                 case int i: w.WriteNumber("int", i); break;
-                                case float f: w.WriteNumber("float", f); break;
                                 default: w.WriteString("string", (string)kv.Value); break;
                             }
                             w.WriteEndObject();
@@ -220,17 +205,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads EngineHost.ResourcesPath: text files as TextAsset, images as blank Sprites, sounds as
-    /// AudioClips, each named after its file without extension. Paths have no extension, as in Unity. Each
+    /// <summary>Reads EngineHost.ResourcesPath: text files as TextAsset, images as blank Sprites, each named
+    /// after its file without extension. Paths have no extension, as in Unity. Each
     /// file gives the same asset instance every time.</summary>
     public static class Resources
     {
         private static readonly string[] textExtensions = { ".txt", ".csv", ".tsv", ".json", ".bytes", ".xml", ".html", ".htm", ".yaml", ".md" };
         private static readonly string[] imageExtensions = { ".png", ".jpg", ".jpeg", ".psd", ".tga", ".gif", ".bmp" };
-        private static readonly string[] audioExtensions = { ".wav", ".mp3", ".ogg", ".aif", ".aiff" };
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -264,9 +247,6 @@ namespace UnityEngine
                 .ToArray();
         }
 
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-
         private static Object LoadFile(string file)
         {
             lock (cache)
@@ -277,14 +257,13 @@ namespace UnityEngine
                 Object asset = null;
                 if (textExtensions.Contains(ext)) asset = new TextAsset(File.ReadAllText(file));
                 else if (imageExtensions.Contains(ext)) asset = new Sprite();
-                else if (audioExtensions.Contains(ext)) asset = new AudioClip();
                 if (asset != null) asset.name = name;
                 return cache[file] = asset;
             }
         }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
 
     public class GUIStyleState
     {
@@ -301,19 +280,16 @@ namespace UnityEngine
     /// <summary>Immediate-mode GUI: labels drawn in OnGUI are recorded in EngineHost.GuiLabels.</summary>
     public static class GUI
     {
-        public static void Label(Rect position, string text) => EngineHost.AddGuiLabel(text);
         public static void Label(Rect position, string text, GUIStyle style) => EngineHost.AddGuiLabel(text);
     }
 
     /// <summary>Java bridge: only reached on Android, which this player never is.</summary>
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) =>
+        public AndroidJavaObject(string className) =>
             throw new NotSupportedException("AndroidJavaObject is only available on Android.");
         public FieldType GetStatic<FieldType>(string fieldName) => throw new NotSupportedException();
         public ReturnType Call<ReturnType>(string methodName, params object[] args) => throw new NotSupportedException();
-        public void Call(string methodName, params object[] args) => throw new NotSupportedException();
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

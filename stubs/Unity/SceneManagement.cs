@@ -29,9 +29,6 @@ namespace UnityEngine.SceneManagement
         /// the new scene is built and awoken.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName) => EngineHost.LoadSceneAsync(sceneName);
 
-        /// <summary>Same as LoadSceneAsync, without the handle.</summary>
-        public static void LoadScene(string sceneName) => EngineHost.LoadSceneAsync(sceneName);
-
         public static Scene GetActiveScene() => new Scene(EngineHost.ActiveSceneName);
     }
 }

@@ -18,13 +18,6 @@ namespace MatchThree.Tests
             foreach (QuantityQuest q in QuestsController.Instance.Quests) q.Aquire(q.ItemsLeft - left);
         }
 
-        /// <summary>Matching swipes until the condition holds (at most 30).</summary>
-        private void SwipeUntil(System.Func<bool> done)
-        {
-            for (int i = 0; i < 30 && !done(); i++) Run(FindSwipe(true));
-            Assert.True(done());
-        }
-
         private static BossBehaviour Boss() => EngineHost.Roots().Select(r => r.GetComponentInChildren<BossBehaviour>()).First(b => b != null);
 
         private static void LoadLevel(int number)

@@ -22,7 +22,7 @@ namespace MatchThree.Tests
     /// Issue 10's jobs, played through the Player's scenes: the shops, ads, Facebook, pause and
     /// settings, texts, tips and alerts, sound, progress between runs and the FPS overlay.
     /// </summary>
-    public class MenuJobTests : PlayerTestBase, IDisposable
+    public class MenuJobTests : PlayerTestBase
     {
         /// <summary>The second run of the Player, if a test starts one, and its data folder.</summary>
         private Game next;
@@ -32,18 +32,14 @@ namespace MatchThree.Tests
         private void FinishQuests(Func<bool> done)
         {
             foreach (QuantityQuest quest in QuestsController.Instance.Quests) quest.Aquire(quest.HowMany - 1);
-            for (int i = 0; i < 15 && !done(); i++) Run(FindSwipe(true));
-            Assert.True(done());
+            SwipeUntil(done, 15);
         }
 
         /// <summary>Quits this run and starts the Player again on a copy of its data folder, as a
         /// second process would find it.</summary>
         private void NextRun()
         {
-            // As Dispose does: the event bus is static, so a live level's handlers must go.
-            if (LevelController.Instance != null) LevelController.Instance.CleanUp();
-            Game.Shutdown();
-            EngineHost.Reset();
+            Stop();
             Directory.CreateDirectory(nextData);
             foreach (string file in Directory.GetFiles(EngineHost.DataPath)) File.Copy(file, Path.Combine(nextData, Path.GetFileName(file)));
             next = new Game();
@@ -59,10 +55,10 @@ namespace MatchThree.Tests
                 f.SetValue(RewardBasedVideoAd.Instance, null);
         }
 
-        void IDisposable.Dispose()
+        public override void Dispose()
         {
             next?.Shutdown();
-            Dispose();
+            base.Dispose();
             if (Directory.Exists(nextData)) Directory.Delete(nextData, true);
         }
 

@@ -1,21 +1,18 @@
 using System;
-using System.IO;
 using MatchThree.Controllers;
 using MatchThree.Controllers.Grid;
 using MatchThree.Player;
 using UnityEngine;
+using Xunit;
 
 namespace MatchThree.Tests
 {
     /// <summary>
     /// Boots the Player's scenes (the same ones `dotnet run --project examples/Player` plays) on empty
-    /// PlayerPrefs in a temporary data folder, with a fixed seed. Dispose leaves the level as the game does,
-    /// sends OnApplicationQuit (which stops the match thread) and destroys every object.
+    /// PlayerPrefs in a temporary data folder, with a fixed seed.
     /// </summary>
-    public abstract class PlayerTestBase : IDisposable
+    public abstract class PlayerTestBase : RulesTestBase
     {
-        private readonly string dataPath = Path.Combine(Path.GetTempPath(), "matchthree-player-" + Guid.NewGuid().ToString("N"));
-        private readonly string previousDataPath = EngineHost.DataPath;
         protected readonly Game Game = new Game();
 
         /// <summary>What the last command printed (the screens shown while it ran).</summary>
@@ -23,10 +20,6 @@ namespace MatchThree.Tests
 
         protected PlayerTestBase(int seed = 7)
         {
-            EngineHost.Log = null;
-            EngineHost.Reset();
-            EngineHost.DataPath = dataPath;
-            PlayerPrefs.DeleteAll();
             Screen = Game.Boot(null, seed);
         }
 
@@ -42,6 +35,13 @@ namespace MatchThree.Tests
         {
             SceneController.Instance.LoadUIScene();
             return Screen = Game.Settle();
+        }
+
+        /// <summary>Matching swipes until the condition holds (at most that many).</summary>
+        protected void SwipeUntil(Func<bool> done, int most = 30)
+        {
+            for (int i = 0; i < most && !done(); i++) Run(FindSwipe(true));
+            Assert.True(done());
         }
 
         /// <summary>The board's cell types by [column, row] (row 0 at the bottom), read from the game's grid.</summary>
@@ -84,13 +84,13 @@ namespace MatchThree.Tests
             return Count(1, 0) + Count(-1, 0) >= 2 || Count(0, 1) + Count(0, -1) >= 2;
         }
 
-        public void Dispose()
+        /// <summary>Leaves the level as the game does (the event bus is static, so a live level's handlers
+        /// must go), quits the Player (OnApplicationQuit stops the match thread) and destroys every object.</summary>
+        protected override void Stop()
         {
             if (LevelController.Instance != null) LevelController.Instance.CleanUp();
             Game.Shutdown();
             EngineHost.Reset();
-            EngineHost.DataPath = previousDataPath;
-            if (Directory.Exists(dataPath)) Directory.Delete(dataPath, true);
         }
     }
 }
