@@ -213,7 +213,7 @@ namespace MatchThree.Player
         /// <summary>The scene; the board as rows of cell types, top row first ("frozen:red" is ice over a red
         /// cell, "red|", "red-" and "red+" are column, row and both-axis power-ups, "*" marks a hint, "." no cell);
         /// then every visible text and named image, one line per holder
-        /// (a button or an image with children, else the parent: "Name: text [sprite] [bar 40%]"); then what OnGUI drew, the alerts, sounds played since the last screen and the music playing.</summary>
+        /// (a button or an image with children, else the parent: "Name: text [sprite] [bar 40%]"); then what OnGUI drew, the alerts, the floating points, sounds played since the last screen and the music playing.</summary>
         public string Screen()
         {
             var sb = new StringBuilder("== ").Append(EngineHost.ActiveSceneName).Append(" ==\n");
@@ -241,6 +241,8 @@ namespace MatchThree.Player
             foreach (var label in EngineHost.GuiLabels) sb.Append("gui: ").Append(label).Append('\n');
             foreach (var alert in AlertWatch.Seen) sb.Append("alert: ").Append(alert).Append('\n');
             AlertWatch.Seen.Clear();
+            if (PointsWatch.Seen.Count > 0) sb.Append("points: ").Append(string.Join(" ", PointsWatch.Seen)).Append('\n');
+            PointsWatch.Seen.Clear();
             // What the (unmuted) speakers gave out since the last screen, and the music that keeps playing.
             var sources = Find<AudioSource>().ToList();
             var sounds = sources.Where(a => !a.loop && !a.mute).SelectMany(a => a.Played.Skip(heard.TryGetValue(a, out var n) ? n : 0)).ToList();

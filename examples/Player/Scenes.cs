@@ -138,7 +138,7 @@ namespace MatchThree.Player
             // The points rise two cells in about a second while they fade.
             var floating = With<FloatingTextBehaviour>("FloatingText", "speed", 2f, "speedVariation", 0.5f);
             var text = Go("Text", floating);
-            text.AddComponent<TextMeshPro>();
+            text.AddComponent<PointsWatch>();
             text.AddComponent<FadingTextBehaviour>();
             Pool(T.FLOATING_TEXT, 10, floating);
             return infos.ToArray();
@@ -510,5 +510,22 @@ namespace MatchThree.Player
         }
 
         private void OnDisable() => shown = null;
+    }
+
+    /// <summary>The floating points' text, with the player's eye on it: they rise and fade within a second, so
+    /// each one shown is kept for the next screen printed.</summary>
+    internal sealed class PointsWatch : TextMeshPro
+    {
+        public static readonly List<string> Seen = new List<string>();
+
+        public override string text
+        {
+            get => base.text;
+            set
+            {
+                base.text = value;
+                if (!string.IsNullOrEmpty(value)) Seen.Add(value);
+            }
+        }
     }
 }

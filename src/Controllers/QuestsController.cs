@@ -27,13 +27,13 @@ namespace MatchThree.Controllers
         }
 
         /// <summary>
-        /// Returns the type of the first TypeQuest in the list, or null when there is none.
+        /// Returns the type of the first TypeQuest not yet complete, or null when there is none.
         /// </summary>
         public string GetTypeToCollect()
         {
             foreach(Quest q in Quests)
             {
-                if(q is TypeQuest)
+                if(q is TypeQuest && !q.IsComplete())
                 {
                     return (q as TypeQuest).Type;
                 }

@@ -83,9 +83,8 @@ namespace MatchThree.Managers
             {
                 yield return null;
             }
-            // The gold reward is paid once per calendar day, compared by day of year. A kill on
-            // the same day of the next year also counts as the same day.
-            int killDay = DateTime.Now.DayOfYear;
+            // The gold reward is paid once per calendar day, counted in days since year 1.
+            int killDay = (int)(DateTime.Today.Ticks / TimeSpan.TicksPerDay);
             int lastKillDay = GameDataController.Instance.BossKillDay;
             if (lastKillDay != killDay)
             {
@@ -119,6 +118,7 @@ namespace MatchThree.Managers
             }
             if (!QuestsController.Instance.AreQuestsCompleted())
             {
+                LevelController.Instance.IsPaused = true;
                 // The one-second delay lets the last move's effects play before the fail panel
                 // appears.
                 yield return Yielder.Get(1);

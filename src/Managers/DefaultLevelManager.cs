@@ -132,6 +132,7 @@ namespace MatchThree.Managers
             // otherwise the completion flow takes over.
             if (!QuestsController.Instance.AreQuestsCompleted())
             {
+                LevelController.Instance.IsPaused = true;
                 LevelController.Instance.SetLevelFailedPanelActive(true);
             }
         }

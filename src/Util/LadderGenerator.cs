@@ -88,8 +88,7 @@ namespace MatchThree.Util
             int actualPlayerIndex = -1;
 
             List<LadderEntry> copy = new List<LadderEntry>(Entries);
-            // Bounded by the original count, so a player with a score below every entry is never
-            // inserted and the index stays -1.
+            // The player goes before the first lower score, or last when below every entry.
             for (int i = 0; i < Entries.Count; i++)
             {
                 LadderEntry item = copy[i];
@@ -98,6 +97,11 @@ namespace MatchThree.Util
                     copy.Insert(i, new LadderEntry(i + 1, "You", endlessHighscore));
                     actualPlayerIndex = i;
                 }
+            }
+            if (actualPlayerIndex == -1)
+            {
+                actualPlayerIndex = copy.Count;
+                copy.Add(new LadderEntry(copy.Count + 1, "You", endlessHighscore));
             }
 
             for (int i = 0; i < copy.Count; i++)

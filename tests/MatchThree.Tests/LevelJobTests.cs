@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using FS.Events;
 using MatchThree.Behaviours;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace MatchThree.Tests
 {
-    /// <summary>Issue 9's level jobs (9-12) and issue 6's scene tests, played through the Player's scenes.</summary>
+    /// <summary>Issue 9's level jobs (9-12), issue 6's scene tests and issue 13's slips in them, played through the Player's scenes.</summary>
     public class LevelJobTests : PlayerTestBase
     {
         /// <summary>Leaves one item on each open quest, so the next matches of those types finish the set.</summary>
@@ -19,6 +20,17 @@ namespace MatchThree.Tests
         }
 
         private static BossBehaviour Boss() => EngineHost.Roots().Select(r => r.GetComponentInChildren<BossBehaviour>()).First(b => b != null);
+
+        /// <summary>Finishes the quest set three times, as matches would, each time letting the laser fire.</summary>
+        private void FinishThreeQuestSets()
+        {
+            for (int hit = 0; hit < 3; hit++)
+            {
+                NearlyFinishQuests(0);
+                EventManager.FireEvent(new QuestsCompletedEvent(QuestsController.Instance.Quests));
+                Run("wait 1");
+            }
+        }
 
         private static void LoadLevel(int number)
         {
@@ -75,6 +87,31 @@ namespace MatchThree.Tests
             {
                 AudienceNetwork.AdSettings.TestFill = false;
             }
+        }
+
+        /// <summary>A matching swipe changes neither the board nor the score.</summary>
+        private void SwipeChangesNothing()
+        {
+            var board = Board().Cast<string>().ToArray();
+            int score = ScoreController.Instance.Score;
+            Run(FindSwipe(true));
+            Assert.Equal(board, Board().Cast<string>());
+            Assert.Equal(score, ScoreController.Instance.Score);
+        }
+
+        [Fact]
+        public void AFailedLevel_TakesNoMoreSwipes_InTheStandardAndTheBossLevel()
+        {
+            Run("click 1", "click Play");
+            ProgressController.Instance.AddProgress(19);
+            Run(FindSwipe(true), "click Decline");
+            Assert.Contains("LevelFailedPanel: Level failed\n", Screen);
+            SwipeChangesNothing();
+            Assert.Equal((0, 0), (GameDataController.Instance.GetMaxLevel(), GameDataController.Instance.GetStars(0)));
+
+            Run("click Menu", "click Boss", "wait 200");
+            Assert.Contains("BossFailedPanel: Time's up!\n", Screen);
+            SwipeChangesNothing();
         }
 
         [Fact]
@@ -191,6 +228,59 @@ namespace MatchThree.Tests
         }
 
         [Fact]
+        public void AScoreQuestDealtAfterColourQuests_CountsFromTheScoreItWasDealtAt_AndALowEndlessScorerIsRankedLast()
+        {
+            // Level 1's colour quests, then a score quest as endless mode deals one.
+            Run("click 1", "click Play");
+            ScoreController.Instance.Score = 3000;
+            var quest = new ScoreQuest(1000);
+            QuestsController.Instance.AddQuests(new List<Quest> { quest });
+            Run(FindSwipe(true));
+            Assert.Contains("ScoreQuest: Goals 4000\n", Screen);
+            Assert.False(quest.IsComplete());
+            ScoreController.Instance.Score = 4000;
+            Assert.True(quest.IsComplete());
+
+            GameDataController.Instance.SetMaxLevel(10);
+            Run("click Pause", "click Menu", "click Endless");
+            ScoreController.Instance.Score = 30;
+            Run("wait 300", "click Ranking");
+            Assert.EndsWith("Rank: 18 Rosa 400\nRank: 19 You 30 [you]\n", Screen.Substring(0, Screen.LastIndexOf("Menu:")));
+        }
+
+        [Fact]
+        public void Boss_SpellsAimAtAnOpenQuest_AndAKillOnAnEarlierDateOfTheSameDayOfTheYearPays()
+        {
+            // Day N of year 1: earlier than today, on today's day of the year.
+            GameDataController.Instance.BossKillDay = System.DateTime.Today.DayOfYear;
+            Run("click Boss");
+            var quests = QuestsController.Instance.Quests.Cast<TypeQuest>().ToArray();
+            quests[0].Aquire(quests[0].ItemsLeft);
+            Assert.Equal(quests[1].Type, QuestsController.Instance.GetTypeToCollect());
+
+            FinishThreeQuestSets();
+            Assert.Contains("BossRewardPanel: Boss defeated! +200 gold\n", Screen);
+            Assert.Equal(200, GameDataController.Instance.Gold);
+        }
+
+        [Fact]
+        public void WithTheBatterySaver_TheInAppShopCloses_AndTheLaserHurtsTheBoss()
+        {
+            Run("click Settings", "click BatterySaver", "click Close", "click Shop");
+            Assert.Contains("starter_pack: 0.99 Starter pack\n", Screen);
+            Run("click Close");
+            Assert.DoesNotContain("pack", Screen);
+            Run("click Shop", "click starter_pack");
+            Assert.DoesNotContain("pack", Screen);
+
+            Run("click Boss");
+            var boss = Boss();
+            FinishThreeQuestSets();
+            Assert.False(boss.IsAlive);
+            Assert.Contains("BossRewardPanel: Boss defeated! +200 gold\n", Screen);
+        }
+
+        [Fact]
         public void Boss_CastsEveryFourSwaps_FinishedQuestsFireTheLaser_ItDiesAndPaysOnceADay_AndTimeOutFails()
         {
             Run("click Boss");
@@ -215,12 +305,7 @@ namespace MatchThree.Tests
 
             // A second kill on the same day: the complete panel, no gold.
             Run("click Menu", "click Boss");
-            for (int hit = 0; hit < 3; hit++)
-            {
-                NearlyFinishQuests(0);
-                EventManager.FireEvent(new QuestsCompletedEvent(QuestsController.Instance.Quests));
-                Run("wait 1");
-            }
+            FinishThreeQuestSets();
             Assert.Contains("BossCompletePanel: Boss defeated!\n", Screen);
             Assert.Equal(200, GameDataController.Instance.Gold);
 

@@ -49,6 +49,17 @@ namespace MatchThree.Tests
         }
 
         [Fact]
+        public void TheLevelMap_ShowsNoNumberOnALockedButton()
+        {
+            GameDataController.Instance.SetMaxLevel(9);
+            GameDataController.Instance.SetCurrentLevel(9);
+            ReloadMenu();
+            Assert.Contains("Level_btn: [stars_0] 10\n", Screen);
+            Assert.Contains("Level_btn: [stars_0] [lock]\n", Screen);
+            Assert.DoesNotMatch(@"\[lock\] \d", Screen);
+        }
+
+        [Fact]
         public void SelectingALevel_ShowsItsNumberBestScoreStarsAndQuests_AndPlayLoadsIt()
         {
             GameDataController.Instance.UpdateLevelData(1, 1, 650);
@@ -87,10 +98,12 @@ namespace MatchThree.Tests
             Assert.Equal(before, Board().Cast<string>());
             Assert.Equal(0, ScoreController.Instance.Score);
             Assert.Contains("Moves: Moves 20\n", Screen);
+            Assert.DoesNotContain("points:", Screen);
 
             Run(FindSwipe(true));
             int score = ScoreController.Instance.Score;
             Assert.True(score >= 30);
+            Assert.Equal(score, Screen.Split('\n').Single(l => l.StartsWith("points: ")).Substring(8).Split(' ').Sum(int.Parse));
             Assert.Contains($"Score: Score {score}\n", Screen);
             Assert.Contains("Moves: Moves 19\n", Screen);
             Assert.NotEqual(before, Board().Cast<string>());

@@ -59,12 +59,17 @@ namespace MatchThree.UI.Behaviours
                 AbstractController<AudioController>.Instance.PlayBossAudioClip(laserHitSound);
                 AnimationBehaviour.SetAnimation("hit");
                 hitCount--;
+                // With the battery saver the clip, and so its HitBoss event, is skipped.
+                if (!AnimationBehaviour.ShouldPlayAnimations)
+                {
+                    HitBoss();
+                }
             }
         }
 
         /// <summary>
-        /// Not called in this class; damage lands only when something else calls it, so boss must
-        /// be set by a Hit first.
+        /// Called by the "hit" clip's event, or by Update when the battery saver skips the clip;
+        /// boss must be set by a Hit first.
         /// </summary>
         public void HitBoss()
         {

@@ -138,10 +138,10 @@ namespace MatchThree.UI.Behaviours
                 // level 12, labelled "13".
                 var levelNumber = (page * btnCount) + i;
 
-                // Locked buttons keep their old number and Level, so they may still show values
-                // from a page seen earlier.
+                // Locked buttons show no number; their Level is not read, since they can't be clicked.
                 if (levelNumber > maxLvl)
                 {
+                    component.LevelNumber.text = string.Empty;
                     component.LockImg.gameObject.SetActive(true);
                     component.Button.interactable = false;
                 }

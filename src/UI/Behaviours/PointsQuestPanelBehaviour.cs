@@ -39,10 +39,13 @@ namespace MatchThree.UI.Behaviours {
 		public override void InitUI(System.Collections.Generic.List<Quest> quests) {
 			base.InitUI (quests);
 			currentQuest = quests [0] as ScoreQuest;
-			// Shows the target as an absolute score: the quest amount plus the score already held.
+			// Shows the target as an absolute score: the quest amount plus the score already held,
+			// from which the quest counts.
 			float qty = currentQuest.HowMany;
-			if (ScoreController.Instance.IsNotNull())
-				qty += ScoreController.Instance.Score;
+			if (ScoreController.Instance.IsNotNull()) {
+				lastUpdatedScore = ScoreController.Instance.Score;
+				qty += lastUpdatedScore;
+			}
 			pointsText.text = qty.ToString();
 		}
 		public override bool CanHandleQuest(Quest q) {

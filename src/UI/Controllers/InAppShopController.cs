@@ -85,6 +85,12 @@ namespace MatchThree.UI.Controllers
             animatedInAppPanel.SetAnimation("hide");
             middlePackPanel.SetAnimation("hide");
             mask.SetActive(false);
+            // With the battery saver the "hide" clips, which hide the panels, are skipped.
+            if (!animatedInAppPanel.ShouldPlayAnimations)
+            {
+                animatedInAppPanel.gameObject.SetActive(false);
+                middlePackPanel.gameObject.SetActive(false);
+            }
         }
     }
 }
