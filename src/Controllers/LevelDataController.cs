@@ -40,6 +40,11 @@ namespace MatchThree.Controllers
             return levelDataManager.GetDataForLevel(level);
         }
 
+        public int MaxLevels
+        {
+            get { return levelDataManager.MaxLevels; }
+        }
+
         public LevelData GetBossLevelData(int index)
         {
             return bossLevelDataManager.GetDataForLevel(index);

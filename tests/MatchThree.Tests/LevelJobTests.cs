@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MatchThree.Tests
 {
-    /// <summary>Issue 9's level jobs (9-12), issue 6's scene tests and issue 13's slips in them, played through the Player's scenes.</summary>
+    /// <summary>Issue 9's level jobs (9-12), issue 6's scene tests, issue 13's slips in them and issue 17's last level, played through the Player's scenes.</summary>
     public class LevelJobTests : PlayerTestBase
     {
         /// <summary>Leaves one item on each open quest, so the next matches of those types finish the set.</summary>
@@ -166,6 +166,23 @@ namespace MatchThree.Tests
             Run("click Next");
             Assert.Contains("Level: Level 11\n", Screen);
             Assert.Contains("Time: Time [time_bar]\n", Screen);
+        }
+
+        [Fact]
+        public void TheLastLevelComplete_UnlocksNoLevelPastTheTable_AndNextPlaysItAgain()
+        {
+            LoadLevel(15);
+            ReloadMenu();
+            Run("click 15", "click Play");
+            NearlyFinishQuests();
+            foreach (TypeQuest q in QuestsController.Instance.Quests.Where(q => ((TypeQuest)q).Type != "red")) q.Aquire(1);
+
+            SwipeUntil(() => Screen.Contains("LevelCompletePanel"));
+            Run("wait 2", "click Next");
+            Assert.Contains("Level: Level 15\n", Screen);
+            Assert.NotNull(Board()[0, 1]);
+            Assert.Equal(14, GameDataController.Instance.GetMaxLevel());
+            Assert.Equal(14, GameDataController.Instance.GetCurrentLevel());
         }
 
         [Fact]

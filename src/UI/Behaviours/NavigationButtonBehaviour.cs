@@ -97,8 +97,9 @@ namespace MatchThree.UI.Behaviours {
 
         public void AdvanceLevel() {
             int currentLevel = GameDataController.Instance.GetCurrentLevel();
-            // Stores current plus one, e.g. level 4 becomes 5.
-            GameDataController.Instance.SetCurrentLevel(currentLevel += 1);
+            // Stores current plus one, e.g. level 4 becomes 5; the last level of the table stays.
+            if (currentLevel + 1 < LevelDataController.Instance.MaxLevels)
+                GameDataController.Instance.SetCurrentLevel(currentLevel += 1);
         }
 
 		/// <summary>

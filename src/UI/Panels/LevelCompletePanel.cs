@@ -101,8 +101,8 @@ namespace MatchThree.UI.Panels
             var maxLvl = AbstractController<GameDataController>.Instance.GetMaxLevel();
             
             // Unlocks the next level only when it is past the stored maximum, so replaying an old
-            // level never lowers it.
-            if (maxLvl < level + 1)
+            // level never lowers it, and only when the level table holds it.
+            if (maxLvl < level + 1 && level + 1 < AbstractController<LevelDataController>.Instance.MaxLevels)
             {
                 AbstractController<GameDataController>.Instance.SetMaxLevel(level + 1);
 
