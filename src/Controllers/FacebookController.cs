@@ -76,7 +76,7 @@ namespace MatchThree.Controllers
             )
             {
                 onLoginFail();
-                Debug.Log("Cannot log in " + result.Error);
+                Debug.Log("Cannot log in " + result?.Error);
                 return;
             }
 

@@ -417,9 +417,8 @@ namespace MatchThree.Controllers
                         SetMaxScore(i, loadedScore);
                     }
                 }
-                // This rewrites the local endless score with itself; the cloud endless score is
-                // never merged.
-                SetMaxScore(ENDLESS_LEVEL_ID, GetEndlessHighscore());
+                // The endless score merges by maximum, like the level scores.
+                SetMaxScore(ENDLESS_LEVEL_ID, Math.Max(GetEndlessHighscore(), int.Parse(container[string.Format(LEVEL_MAX_SCORE, ENDLESS_LEVEL_ID)])));
 
                 for (int i = 0; i < loadedMaxLevelId + 1; i++)
                 {

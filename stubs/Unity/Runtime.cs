@@ -56,7 +56,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 

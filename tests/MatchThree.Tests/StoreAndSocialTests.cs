@@ -164,6 +164,7 @@ namespace MatchThree.Tests
             data.AquireGold(700);
             data.AquirePowerUp(PowerUp.ROW, 1);
             data.AdsDisabled = true;
+            data.EndlessLevelHighscore = 5000;
             Dictionary<string, string> cloud = new Dictionary<string, string>();
             data.SyncToDictionary(ref cloud);
             // This device.
@@ -174,6 +175,7 @@ namespace MatchThree.Tests
             data.UpdateLevelData(1, 2, 100);
             data.AquireGold(500);
             data.AquirePowerUp(PowerUp.ROW, 3);
+            data.EndlessLevelHighscore = 3000;
 
             data.SyncFromDictionary(ref cloud);
 
@@ -183,6 +185,7 @@ namespace MatchThree.Tests
             Assert.Equal(700, data.Gold);
             Assert.Equal(3, data.GetPowerUpCount(PowerUp.ROW));
             Assert.True(data.AdsDisabled);
+            Assert.Equal(5000, data.EndlessLevelHighscore);
 
             cloud["ads_toggled"] = "False";
             data.SyncFromDictionary(ref cloud);

@@ -40,8 +40,8 @@ namespace MatchThree.Ads.Controllers
 			{
 				get
 				{
-					// Always returns the Android id; iosPlacementId is never read here.
-					return androidPlacementId;
+					// The iOS id on iOS devices, the Android id everywhere else.
+					return Application.platform == RuntimePlatform.IPhonePlayer ? iosPlacementId : androidPlacementId;
 				}
 			}
 		}

@@ -46,10 +46,11 @@ namespace MatchThree.Ads.Managers
         public override void RequestBanner(string placementId, AdsController.AdPlacement placement)
         {
             bannerPlacementId = placementId;
-            // An existing banner is hidden before it is replaced by the new one.
+            // An existing banner is hidden and destroyed before it is replaced by the new one.
             if (bannerView != null)
             {
                 HideBanner();
+                bannerView.Destroy();
             }
             bannerView = new BannerView(placementId, AdSize.SmartBanner, AdPosition.Bottom);
             AdRequest adRequest = CreateAdRequest();

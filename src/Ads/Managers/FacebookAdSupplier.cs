@@ -37,6 +37,7 @@ namespace MatchThree.Ads.Managers
             string placementId, AdsController.AdPlacement placement)
         {
             bannerView = new AdView(placementId, AdSize.BANNER_HEIGHT_50);
+            AdView requestedView = bannerView;
             bannerPlacementId = placementId;
             bannerView.Register(dock);
             // The banner shows only if it is still enabled when it finishes loading, because a
@@ -52,9 +53,9 @@ namespace MatchThree.Ads.Managers
             bannerView.AdViewDidFailWithError = (string error) =>
             {
                 OnAdToggle(false, placement);
-                // The failed view is disposed before retrying, because RequestBanner replaces
-                // bannerView with a new instance.
-                this.bannerView.Dispose();
+                // The view that failed, not a newer one in bannerView, is disposed before retrying,
+                // because RequestBanner replaces bannerView with a new instance.
+                requestedView.Dispose();
                 if (BANNER_RETRY_COUNT > bannerRequestCount)
                 {
                     bannerRequestCount++;
@@ -131,8 +132,12 @@ namespace MatchThree.Ads.Managers
                 return;
             }
             Debug.Log("FB show " + this.isBannerEnabled);
-            // Showing builds a fresh banner each time and needs a placement id from an earlier
-            // RequestBanner call.
+            // Showing builds a fresh banner each time, disposing the one it replaces, and needs a
+            // placement id from an earlier RequestBanner call.
+            if (bannerView != null)
+            {
+                bannerView.Dispose();
+            }
             RequestBanner(bannerPlacementId, AdsController.AdPlacement.MAIN_BANNER);
         }
 
