@@ -58,8 +58,8 @@ public class SpritePool : MonoBehaviour
     /// <returns><see cref="Sprite"/> filtered by <paramref name="type"/>.</returns>
     public Sprite GetSprite(string type)
     {
-        // The key is lower-cased, but stored names are not, so an icon whose asset name has
-        // capitals can never be found; a missing key throws KeyNotFoundException.
+        // The key is lower-cased, as the stored names are; a missing key throws
+        // KeyNotFoundException.
         return pooledSprites[type.ToLower()];
     }
 
@@ -70,8 +70,8 @@ public class SpritePool : MonoBehaviour
 
         foreach(Sprite sp in icons)
         {
-            // Dictionary.Add throws if two sprites under the folder share a name.
-            pooledSprites.Add(sp.name, sp);
+            // Dictionary.Add throws if two sprites under the folder share a name, capitals aside.
+            pooledSprites.Add(sp.name.ToLower(), sp);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace MatchThree.Behaviours
 
         public override void FrameUpdate()
         {
-            if (!this.isExploding || !IsActive())
+            if (!IsActive())
             {
                 return;
             }

@@ -33,7 +33,11 @@ namespace MatchThree.Behaviours
 
         protected virtual void MovementFinished()
         {
-            callback?.Invoke();
+            // Cleared before it runs, so an unbind after the movement does not fire it again, and a
+            // movement the callback starts keeps its own.
+            Action finished = callback;
+            callback = null;
+            finished?.Invoke();
         }
 
         public override void FrameUpdate()

@@ -109,10 +109,11 @@ namespace MatchThree.Behaviours {
             }
 
 			// The animator sleeps only when the ended animation is the current one, so a stale end
-			// leaves a newer animation running.
-			if (name.Equals(current) && autoSleep) {
+			// leaves a newer animation running; without autoSleep only the current name is cleared.
+			if (name.Equals(current)) {
 				current = String.Empty;
-				EnableAnimator(false);
+				if (autoSleep)
+					EnableAnimator(false);
 			}
 
             

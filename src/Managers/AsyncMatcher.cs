@@ -85,8 +85,9 @@ namespace MatchThree.Managers
     public void UpdateTickTime()
     {
       // The sleep is about one frame length in milliseconds. For example, a 60 fps target gives
-      // floor(1000/60) = 16 ms.
-      sleepTime = Mathf.FloorToInt(1000f / Application.targetFrameRate);
+      // floor(1000/60) = 16 ms. Unity's default target (-1, the platform's own rate) counts as
+      // 60, the rate ScreenController sets.
+      sleepTime = Mathf.FloorToInt(1000f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 60));
     }
 
     public void Start()
@@ -111,10 +112,9 @@ namespace MatchThree.Managers
         while (isRunning)
         {
           // Without a grid every match function would dereference null, so pending work is
-          // dropped. The queue is cleared here without taking the lock, unlike the other queue
-          // accesses.
+          // dropped, under the lock like the other queue accesses.
           if (null == grid)
-            tasks.Clear();
+            lock (tasks) tasks.Clear();
           MatchTask task = null;
           lock (tasks)
           {
@@ -611,9 +611,13 @@ namespace MatchThree.Managers
     public MatchInfo<Cell> GetMatchingItems(Cell target, MatchStrategy<Cell> strategy)
     {
       MatchCell(target, strategy);
-      // The shared matches list is left untouched when too few cells were found. The next call
-      // must start on a fresh list, so a partial result would otherwise leak into it.
-      if (matches.Count < strategy.MatchCount) return null;
+      // The shared matches list is cleared when too few cells were found too: the next call must
+      // start on a fresh list, so a partial result would otherwise leak into it.
+      if (matches.Count < strategy.MatchCount)
+      {
+        matches.Clear();
+        return null;
+      }
       // Copies the shared buffer before clearing it, so the returned MatchInfo keeps its own list.
       MatchInfo<Cell> matchInfo = new MatchInfo<Cell>(strategy, target, new List<Cell>(matches));
       matches.Clear();

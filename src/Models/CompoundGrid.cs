@@ -855,10 +855,10 @@ namespace MatchThree.Models
             var randCell = cellModelsGrid.Grid2D[randCol, randRow];
 
             // Empty slots, delivery pieces and existing specials are never chosen; a new random
-            // position is drawn instead.
+            // position is drawn instead while another cell is left, else there is none (null).
             if (randCell == null || randCell.IsDelivery || randCell.IsSpecial)
             {
-                return GetRandomCell();
+                return grid.Find(cell => !cell.IsDelivery && !cell.IsSpecial) == null ? null : GetRandomCell();
             }
 
             return randCell;

@@ -160,13 +160,12 @@ namespace MatchThree.Models
         }
 
         /// <summary>
-        /// Runs the matcher on target, then the optional post-process.
+        /// Runs the matcher on target, then the optional post-process, whose result is returned.
         /// </summary>
         public MatchInfo<T> GetMatches(T target)
         {
             MatchInfo<T> res = matchingItems(target, this);
-            PostProcessMatch(res);
-            return res;
+            return PostProcessMatch(res);
         }
 
         public T GetNextInDirection(T target, Direction direction)

@@ -1,3 +1,4 @@
+using System;
 using FS;
 using FS.Controllers;
 using System.Collections.Generic;
@@ -15,12 +16,14 @@ namespace MatchThree.Models
         }
 
         /// <summary>
-        /// Runs on the garbage collector's finalizer thread at a time the collector chooses.
+        /// Runs on the garbage collector's finalizer thread at a time the collector chooses (the
+        /// pool locks its store). Registered again, so a list handed out again recycles again.
         /// </summary>
         ~RecyclerList()
         {
             Clear();
             AbstractController<P>.Instance.ReturnObject(this);
+            GC.ReRegisterForFinalize(this);
         }
     }
 }

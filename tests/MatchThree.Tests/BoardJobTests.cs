@@ -162,7 +162,14 @@ namespace MatchThree.Tests
             Play(13);
 
             // Five matched leave a colour bomb; swapped with a neighbour it clears that neighbour's colour.
+            // A cell that becomes a power-up is matched only once the others have folded into it.
+            bool early = false;
+            Action<CellMatchedEvent> folded = e => early |= !e.MatchedCell.CellNextSpecialType.Equals(Cell.SpecialType.NONE)
+                && MatchGridController.Instance.Grid.CellGameObjectsGrid.AreCellsBusy();
+            EventManager.Subscribe(folded);
             Run(Next(() => Find(line => line.Count >= 5)));
+            EventManager.Unsubscribe(folded);
+            Assert.False(early);
             Assert.Contains("colored", Screen);
             var bomb = Models.Cast<Cell>().First(c => c != null && c.IsColored);
             int x = bomb.X > 0 ? bomb.X - 1 : 1;

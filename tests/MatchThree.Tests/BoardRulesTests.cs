@@ -194,5 +194,31 @@ namespace MatchThree.Tests
             // Spent, so it does not fire again.
             Assert.False(bomb.IsSpecial);
         }
+
+        [Fact]
+        public void ABonusPowerUpFindsNoCell_WhenEveryCellIsAPowerUpOrADeliveryPiece()
+        {
+            CompoundGrid board = Board(null,
+                "rgb",
+                "gbr");
+            foreach (Cell cell in board.CellModelsGrid.Grid2D.Cells) cell.CellSpecialType = Cell.SpecialType.X_BOMB;
+            board.CellModelsGrid.Grid2D[1, 1].IsDelivery = true;
+
+            Assert.Null(board.GetRandomCell());
+        }
+
+        [Fact]
+        public void TheMatchThreadAnswers_WithTheFrameRateTargetLeftAtUnitysDefault()
+        {
+            Application.targetFrameRate = -1;
+            ThreadController.Instance.UpdateTickTime();
+            // A few idle ticks.
+            Thread.Sleep(100);
+            Board(null,
+                "gbgb",
+                "rrrg");
+
+            Assert.Single(MatchOnThread());
+        }
     }
 }

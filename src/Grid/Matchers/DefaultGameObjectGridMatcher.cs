@@ -102,7 +102,8 @@ namespace MatchThree.Grid.Matchers
         /// <summary>
         /// Depth-first over orthogonal neighbours in the match. Cell.Fold presumably clears
         /// IsFoldable, which stops the recursion from revisiting cells. Each recursive level
-        /// overwrites foldTarget and calls Match on its own start cell.
+        /// overwrites foldTarget, so the initiator is the one left; a folded cell matches when its
+        /// fold ends, the initiator in OnFrameUpdate.
         /// </summary>
         private void FoldAll(Cell start, List<Cell> matches)
         {
@@ -143,7 +144,6 @@ namespace MatchThree.Grid.Matchers
                 cb.Fold(grid.Grid2D[start.X, start.Y].gameObject);
             }
             foldTarget = grid.Grid2D[start.X, start.Y];
-            foldTarget.Match(false);
         }
 
         public override bool IsMatcherPerforming()

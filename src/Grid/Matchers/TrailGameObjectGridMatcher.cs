@@ -66,8 +66,7 @@ namespace MatchThree.Grid.Matchers
         }
 
         /// <summary>
-        /// When the last trail stops, the match is reported and the trails go back to the pool (a
-        /// bomb's trail never hides itself).
+        /// When the last trail stops, the match is reported and the trails go back to the pool.
         /// </summary>
         public override void OnFrameUpdate()
         {
