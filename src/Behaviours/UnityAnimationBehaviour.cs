@@ -112,8 +112,9 @@ namespace MatchThree.Behaviours {
 			// leaves a newer animation running; without autoSleep only the current name is cleared.
 			if (name.Equals(current)) {
 				current = String.Empty;
-				if (autoSleep)
+				if (autoSleep) {
 					EnableAnimator(false);
+				}
 			}
 
             

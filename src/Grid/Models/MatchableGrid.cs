@@ -73,10 +73,10 @@ namespace MatchThree.Grid.Models
         
         /// <summary>
         /// Scans columns from Min.X up to, but not including, Max.X, and within each column rows
-        /// from Min.Y up to Max.Y. Every cell in that range must be non-null, because IsMatchable
-        /// is called on it directly. Results with no matched items are dropped. Each kept result
-        /// goes both into the returned list and into LastMatchesInfo, which keeps growing across
-        /// calls until ClearMatchInfo.
+        /// from Min.Y up to, but not including, Max.Y. Every cell in that range must be non-null,
+        /// because IsMatchable is called on it directly. Results with no matched items are dropped.
+        /// Each kept result goes both into the returned list and into LastMatchesInfo, which keeps
+        /// growing across calls until ClearMatchInfo.
         /// </summary>
         public List<MatchInfo<T>> Match(MatchStrategy<T> strategy)
         {
