@@ -63,9 +63,9 @@ namespace MatchThree.Util
             {
                 if (entries == null)
                 {
-                    // Each line must be "name,score"; a blank line, such as a trailing newline,
-                    // makes int.Parse or the index throw.
-                    string[] split = source.text.Split('\n');
+                    // Each line must be "name,score"; blank lines, such as a trailing newline, are
+                    // skipped.
+                    string[] split = source.text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     entries = new List<LadderEntry>(split.Length);
                     for (int i = 0; i < split.Length; i++)
                     {
@@ -112,17 +112,17 @@ namespace MatchThree.Util
             }
 
             List<LadderEntry> toReturn = new List<LadderEntry>();
-            // Integer division happens before rounding, so 5 gives 2, not 3.
-            int halfOfHowMany = Mathf.CeilToInt(howMany / 2);
+            // Rounded up, so 5 gives 3.
+            int halfOfHowMany = Mathf.CeilToInt(howMany / 2f);
             int from = Mathf.Clamp(actualPlayerIndex - halfOfHowMany, 0, Entries.Count);
             int to = Mathf.Clamp(actualPlayerIndex + halfOfHowMany, 0, Entries.Count);
             if (actualPlayerIndex - halfOfHowMany < 0)
             {
-                to = from + howMany;
+                to = Mathf.Clamp(from + howMany, 0, Entries.Count);
             }
             if (actualPlayerIndex + halfOfHowMany >= Entries.Count)
             {
-                from = to - howMany;
+                from = Mathf.Clamp(to - howMany, 0, Entries.Count);
             }
             // The upper bound is inclusive, so the result holds up to howMany + 1 entries, e.g. 5
             // for the default 4.

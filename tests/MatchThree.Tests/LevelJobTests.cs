@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MatchThree.Tests
 {
-    /// <summary>Issue 9's level jobs (9-12), issue 6's scene tests, issue 13's slips in them and issue 17's last level, played through the Player's scenes.</summary>
+    /// <summary>Issue 9's level jobs (9-12), issue 6's scene tests, issue 13's slips in them, issue 17's last level and issue 23's end panels and ladder, played through the Player's scenes.</summary>
     public class LevelJobTests : PlayerTestBase
     {
         /// <summary>Leaves one item on each open quest, so the next matches of those types finish the set.</summary>
@@ -107,7 +107,12 @@ namespace MatchThree.Tests
             Run(FindSwipe(true), "click Decline");
             Assert.Contains("LevelFailedPanel: Level failed\n", Screen);
             SwipeChangesNothing();
-            Assert.Equal((0, 0), (GameDataController.Instance.GetMaxLevel(), GameDataController.Instance.GetStars(0)));
+            // A complete panel set up as a failed level's (its flag off) saves nothing either.
+            ScoreController.Instance.Score = 1000;
+            SetField(EngineHost.Roots().Select(r => r.GetComponentInChildren<UI.Panels.LevelCompletePanel>(true)).First(p => p != null), "levelCompletedPanel", false);
+            LevelController.Instance.SetLevelCompletedPanelActive(true);
+            Run("wait 1");
+            Assert.Equal((0, 0, 0), (GameDataController.Instance.GetMaxLevel(), GameDataController.Instance.GetStars(0), GameDataController.Instance.Gold));
 
             Run("click Menu", "click Boss", "wait 200");
             Assert.Contains("BossFailedPanel: Time's up!\n", Screen);
@@ -162,6 +167,11 @@ namespace MatchThree.Tests
             Assert.Equal(score, GameDataController.Instance.GetMaxScore(9));
             Assert.Equal(gold, GameDataController.Instance.Gold);
             Assert.Equal(10, GameDataController.Instance.GetMaxLevel());
+            // Opened again, the panel pays no more gold.
+            LevelController.Instance.SetLevelCompletedPanelActive(false);
+            LevelController.Instance.SetLevelCompletedPanelActive(true);
+            Run("wait 2");
+            Assert.Equal(gold, GameDataController.Instance.Gold);
 
             Run("click Next");
             Assert.Contains("Level: Level 11\n", Screen);
@@ -263,6 +273,13 @@ namespace MatchThree.Tests
             ScoreController.Instance.Score = 30;
             Run("wait 300", "click Ranking");
             Assert.EndsWith("Rank: 18 Rosa 400\nRank: 19 You 30 [you]\n", Screen.Substring(0, Screen.LastIndexOf("Menu:")));
+
+            // A short ladder ending in a newline, topped by the player.
+            Run("click Menu", "click Endless");
+            SetField(MatchThree.Util.LadderGenerator.Instance, "source", new TextAsset("Ann,900\nBob,700\n"));
+            ScoreController.Instance.Score = 5000;
+            Run("wait 300", "click Ranking");
+            Assert.EndsWith("Rank: 1 You 5000 [you]\nRank: 2 Ann 900\nRank: 3 Bob 700\n", Screen.Substring(0, Screen.LastIndexOf("Menu:")));
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace MatchThree.UI.Behaviours
         private int score;
         private int scoreToGoldRatio;
         private int scoreConverted;
+        private int conversionStep;
 
         private int goldCollected;
 
@@ -57,9 +58,9 @@ namespace MatchThree.UI.Behaviours
                 }
             }
 
-            // Turns the serialized divisor into a per-frame amount: score 1000 over 10 gives 100
-            // per frame. The field is overwritten, so a second enable divides again.
-            conversionPerFrame = score / conversionPerFrame;
+            // Turns the serialized divisor into a per-frame amount, rounded up: score 1000 over 10
+            // gives 100 per frame. The divisor is kept for the next enable.
+            conversionStep = Mathf.CeilToInt((float)score / conversionPerFrame);
 
             if(score > GameDataController.Instance.EndlessLevelHighscore)
             {
@@ -96,11 +97,11 @@ namespace MatchThree.UI.Behaviours
             // condition stays true, and a zero step never advances either.
             while (scoreConverted <= score)
             {
-                if (conversionPerFrame > score)
+                if (conversionStep > score)
                 {
-                    conversionPerFrame -= score;
+                    conversionStep -= score;
                 }
-                scoreConverted = Mathf.Clamp(scoreConverted + conversionPerFrame, 0, score);
+                scoreConverted = Mathf.Clamp(scoreConverted + conversionStep, 0, score);
                 // Integer division happens before the ceiling, so the shown gold matches the
                 // amount paid.
                 goldCollected = Mathf.CeilToInt(scoreConverted / scoreToGoldRatio);

@@ -32,7 +32,7 @@ namespace MatchThree.UI.Behaviours
 
         public void Init()
         {
-
+            text = GetComponentInChildren<TextMeshPro>();
         }
 
         public bool IsActive()

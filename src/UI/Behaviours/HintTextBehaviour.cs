@@ -81,10 +81,9 @@ namespace MatchThree.UI.Behaviours
 
             var distance = Vector2.Distance(transform.position, target);
 
-            // Alpha follows the remaining distance clamped to 0..255, so it only fades once fewer
-            // than 255 units are left; at the default floatDistance of 5 it starts at 5 of 255 and
-            // is nearly transparent.
-            SetAlpha((byte)Mathf.Clamp(distance, 0.0f, 255.0f));
+            // Alpha follows the share of floatDistance still to go, clamped to 0..255, so it fades
+            // from opaque at the start to transparent on arrival.
+            SetAlpha((byte)Mathf.Clamp(distance / floatDistance * 255.0f, 0.0f, 255.0f));
 
             if (distance > 1.0f)
             {

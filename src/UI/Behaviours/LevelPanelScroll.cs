@@ -116,7 +116,7 @@ namespace MatchThree.UI.Behaviours
 
         public void OnPointerDown(PointerEventData eventData)
         {
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(rectTransform, eventData.position, eventData.pressEventCamera, out dragOffset);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRectTransform, eventData.position, eventData.pressEventCamera, out dragOffset);
 
             // isTouchWithinDragArea still holds the result of the previous drag here and does not
             // block anything.

@@ -74,6 +74,7 @@ namespace MatchThree.UI.Panels
             var level = AbstractController<LevelController>.Instance.Level;
 
             starsEarnedPreviously = AbstractController<GameDataController>.Instance.GetStars(level);
+            goldEarnedThisLevel = 0;
 
             // Keeps the better stars and the better score, so a higher score with equal stars is
             // saved as well.
@@ -89,8 +90,8 @@ namespace MatchThree.UI.Panels
                     // entries but not the 1-star one.
                     if (data.starCount <= starCount && data.starCount > starsEarnedPreviously)
                     {
-                        // goldEarnedThisLevel is never reset here, so a second opening of the same
-                        // panel instance adds to the earlier total.
+                        // goldEarnedThisLevel starts from zero above, so a second opening of the
+                        // same panel instance pays only stars that are new then.
                         goldEarnedThisLevel += data.goldReward;
                     }
                 }
@@ -123,8 +124,11 @@ namespace MatchThree.UI.Panels
             AbstractController<LevelController>.Instance.IsPaused = true;
 
             // Progress is saved before the first wait, so it is stored even if the panel is closed
-            // while the stars animate.
-            UpdateUserProgress();
+            // while the stars animate; the panel of a failed level saves nothing.
+            if (levelCompletedPanel)
+            {
+                UpdateUserProgress();
+            }
 
             yield return waitForPopup;
 
