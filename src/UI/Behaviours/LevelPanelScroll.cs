@@ -32,7 +32,6 @@ namespace MatchThree.UI.Behaviours
         private Vector3 leftPosition;
         private Vector3 middlePosition;
         private Vector3 rightPosition;
-        private RectTransform rectTransform;
         private RectTransform canvasRectTransform;
         private Vector2 dragOffset;
         private bool isTouchWithinDragArea;
@@ -45,7 +44,6 @@ namespace MatchThree.UI.Behaviours
             middlePosition = middlePanel.RectTransform.localPosition;
             rightPosition = rightPanel.RectTransform.localPosition;
 
-            rectTransform = GetComponent<RectTransform>();
             canvasRectTransform = GetComponentInParent<Canvas>().transform as RectTransform;
             // Swipe threshold in pixels: at 1080 width and sensitivity 10 a swipe must cover 108
             // px.
