@@ -214,7 +214,6 @@ namespace MatchThree.Managers
       List<MatchInfo<Cell>> matches = new List<MatchInfo<Cell>>();
       List<MatchInfo<Cell>> delayedMatches = new List<MatchInfo<Cell>>();
       CellModelGrid cellModelsGrid = grid.CellModelsGrid;
-      SpecialCellGrid specialCellsGrid = grid.SpecialCellModelsGrid;
       MatchInfo<Cell> possibleMatch = null;
       try
       {
@@ -251,7 +250,6 @@ namespace MatchThree.Managers
       List<MatchInfo<Cell>> delayedMatches = new List<MatchInfo<Cell>>();
       MatchInfo<Cell> possibleMatch = null;
       CellModelGrid cellModelsGrid = grid.CellModelsGrid;
-      SpecialCellGrid specialCellsGrid = grid.SpecialCellModelsGrid;
       try
       {
         AddDefaultMatch(matches);
@@ -276,11 +274,11 @@ namespace MatchThree.Managers
     private MatchInfo<Cell> MatchTriggeredCell()
     {
       Cell[,] cells = grid.CellModelsGrid.Grid2D.Cells;
-      int rows = cells.GetLength(0);
-      int columns = cells.GetLength(1);
-      for (int i = 0; i < rows; i++)
+      int columns = cells.GetLength(0);
+      int rows = cells.GetLength(1);
+      for (int i = 0; i < columns; i++)
       {
-        for (int j = 0; j < columns; j++)
+        for (int j = 0; j < rows; j++)
         {
           Cell cell = cells[i, j];
           if (null == cell)
@@ -360,10 +358,10 @@ namespace MatchThree.Managers
       MatchStrategy<Cell>.Bounds bounds = new MatchStrategy<Cell>.Bounds();
       bounds.Min = new Position(target.X, target.Y);
       bounds.Max = new Position(target.X + 1, target.Y + 1);
-      // TypeId 2 clears the row, 1 the column, and 3 both. Any other id returns null.
+      // HORIZONTAL_BOMB clears the row, VERTICAL_BOMB the column, and BOTH_AXIS both. Any other id returns null.
       switch (axisMatchType.TypeId)
       {
-        case 2:
+        case MatchStrategy<Cell>.StrategyType.HORIZONTAL_BOMB:
           strategy = new MatchStrategy<Cell>(
             AnyCellMatch,
             GetNextHorizontal,
@@ -376,7 +374,7 @@ namespace MatchThree.Managers
             BonusMatchesPostProcess
           );
           break;
-        case 1:
+        case MatchStrategy<Cell>.StrategyType.VERTICAL_BOMB:
           strategy = new MatchStrategy<Cell>(
             AnyCellMatch,
             GetNextVertical,
@@ -389,7 +387,7 @@ namespace MatchThree.Managers
             BonusMatchesPostProcess
           );
           break;
-        case 3:
+        case MatchStrategy<Cell>.StrategyType.BOTH_AXIS:
           strategy = new MatchStrategy<Cell>(
             AnyCellMatch,
             GetNextBothAxis,
@@ -441,16 +439,16 @@ namespace MatchThree.Managers
       MatchStrategy<Cell>.NextForMatch generalDirectionStrategy = null;
       switch (direction.Heading)
       {
-        case 4:
+        case Direction.HEADING_LEFT:
           generalDirectionStrategy = GetNextInLeftPossibleDirection;
           break;
-        case 5:
+        case Direction.HEADING_RIGHT:
           generalDirectionStrategy = GetNextInRightPossibleDirection;
           break;
-        case 0:
+        case Direction.HEADING_UP:
           generalDirectionStrategy = GetNextInUpPossibleDirection;
           break;
-        case 1:
+        case Direction.HEADING_DOWN:
           generalDirectionStrategy = GetNextInDownPossibleDirection;
           break;
       }
@@ -493,8 +491,7 @@ namespace MatchThree.Managers
       // The target lies on both axes; it is listed once.
       res.AddRange(horizontalMatch.Matches.FindAll(cell => !cell.Equals(target)));
 
-      MatchInfo<Cell> matchInfo = new MatchInfo<Cell>(strategy, target, new List<Cell>(res));
-      return matchInfo;
+      return new MatchInfo<Cell>(strategy, target, new List<Cell>(res));
     }
 
     public MatchInfo<Cell> GetNextVertical(Cell target, MatchStrategy<Cell> strategy)
@@ -559,24 +556,24 @@ namespace MatchThree.Managers
       if (null == next || !Grid.CellModelsGrid.CanSwap(next.Position, target.Position, 1)
           || !Grid.SpecialCellModelsGrid.CanSwap(next.Position, target.Position, 0))
         return res;
-      bool uppArrow = current.Equals(target);
+      bool isMovedCell = current.Equals(target);
       // Walking from the moved cell back toward its old spot would count the swapped neighbour, so
       // that direction is cut off.
-      if (uppArrow && IsOppositeDirection(direction, generalDirection))
+      if (isMovedCell && IsOppositeDirection(direction, generalDirection))
         return null;
       // A step that would land on the swap partner's old position returns the target itself, since
       // the target occupies that spot after the swap.
-      if (current.Y - next.Y == 1 && direction.Heading == 1 && !sameDirection)
+      if (current.Y - next.Y == 1 && direction.Heading == Direction.HEADING_DOWN && !sameDirection)
         return target;
-      if (next.Y - current.Y == 1 && direction.Heading == 0 && !sameDirection)
+      if (next.Y - current.Y == 1 && direction.Heading == Direction.HEADING_UP && !sameDirection)
         return target;
-      if (current.X - next.X == 1 && direction.Heading == 4 && !sameDirection)
+      if (current.X - next.X == 1 && direction.Heading == Direction.HEADING_LEFT && !sameDirection)
         return target;
-      if (next.X - current.X == 1 && direction.Heading == 5 && !sameDirection)
+      if (next.X - current.X == 1 && direction.Heading == Direction.HEADING_RIGHT && !sameDirection)
         return target;
       // From the moved cell, the walk continues from the neighbour's position, which is where the
       // target would sit.
-      if (uppArrow)
+      if (isMovedCell)
         return GetNextInDirection(next, strategy, direction);
       if (!strategy.CanMatch(strategy.Target, current))
         return null;
@@ -627,33 +624,33 @@ namespace MatchThree.Managers
     public void MatchCell(Cell cell, MatchStrategy<Cell> strategy)
     {
       if (cell == null || !cell.IsMatchable() || matches.Contains(cell)) return;
-      int vertical = MatchesInDirection(cell, strategy, Direction.UP);
-      int angular = MatchesInDirection(cell, strategy, Direction.DOWN);
-      int horizontal = MatchesInDirection(cell, strategy, Direction.LEFT);
-      int diagonal = MatchesInDirection(cell, strategy, Direction.RIGHT);
+      int up = MatchesInDirection(cell, strategy, Direction.UP);
+      int down = MatchesInDirection(cell, strategy, Direction.DOWN);
+      int left = MatchesInDirection(cell, strategy, Direction.LEFT);
+      int right = MatchesInDirection(cell, strategy, Direction.RIGHT);
       // A cell joins the match only if its own row or column has enough like cells. With
       // MatchCount 3, a cell needs 2 matching neighbours along one axis, in either direction
       // summed.
-      if (vertical + angular >= strategy.MatchCount - 1 || horizontal + diagonal >= strategy.MatchCount - 1)
+      if (up + down >= strategy.MatchCount - 1 || left + right >= strategy.MatchCount - 1)
         matches.Add(cell);
       // Walk on along the column whenever the column as a whole qualifies. That way cells at the
       // end of a run, which see few matches on their own side, still pull in the rest of the run.
-      if (vertical + angular >= strategy.MatchCount - 1 || vertical >= strategy.MatchCount - 1)
+      if (up + down >= strategy.MatchCount - 1 || up >= strategy.MatchCount - 1)
       {
-        Cell vertNext = strategy.GetNextInDirection(cell, Direction.UP);
-        if (strategy.CanMatch(cell, vertNext)) MatchCell(vertNext, strategy);
+        Cell upNext = strategy.GetNextInDirection(cell, Direction.UP);
+        if (strategy.CanMatch(cell, upNext)) MatchCell(upNext, strategy);
       }
-      if (vertical + angular >= strategy.MatchCount - 1 || angular >= strategy.MatchCount - 1)
+      if (up + down >= strategy.MatchCount - 1 || down >= strategy.MatchCount - 1)
       {
-        Cell angularColumnNext = strategy.GetNextInDirection(cell, Direction.DOWN);
-        if (strategy.CanMatch(cell, angularColumnNext)) MatchCell(angularColumnNext, strategy);
+        Cell downNext = strategy.GetNextInDirection(cell, Direction.DOWN);
+        if (strategy.CanMatch(cell, downNext)) MatchCell(downNext, strategy);
       }
-      if (horizontal + diagonal >= strategy.MatchCount - 1 || horizontal >= strategy.MatchCount - 1)
+      if (left + right >= strategy.MatchCount - 1 || left >= strategy.MatchCount - 1)
       {
         Cell next = strategy.GetNextInDirection(cell, Direction.LEFT);
         if (strategy.CanMatch(cell, next)) MatchCell(next, strategy);
       }
-      if (horizontal + diagonal >= strategy.MatchCount - 1 || diagonal >= strategy.MatchCount - 1)
+      if (left + right >= strategy.MatchCount - 1 || right >= strategy.MatchCount - 1)
       {
         Cell next = strategy.GetNextInDirection(cell, Direction.RIGHT);
         if (strategy.CanMatch(cell, next)) MatchCell(next, strategy);
@@ -673,22 +670,22 @@ namespace MatchThree.Managers
       MatchInfo<Cell> match = null;
       switch (powerUpType.Type)
       {
-        case 1:
+        case MatchStrategy<Cell>.StrategyType.VERTICAL_BOMB:
           match = cellsGrid.NextMatch(
             GetAxisTypeStrategy(target, MatchStrategy<Cell>.StrategyType.VERTICAL_BOMB_STRATEGY), false);
           break;
-        case 2:
+        case MatchStrategy<Cell>.StrategyType.HORIZONTAL_BOMB:
           match = cellsGrid.NextMatch(
             GetAxisTypeStrategy(target, MatchStrategy<Cell>.StrategyType.HORIZONTAL_BOMB_STRATEGY), false);
           break;
-        case 3:
+        case MatchStrategy<Cell>.StrategyType.BOTH_AXIS:
           match = cellsGrid.NextMatch(GetAxisTypeStrategy(target, MatchStrategy<Cell>.StrategyType.BOTH_AXIS_STRATEGY),
             false);
           break;
-        case 4:
+        case MatchStrategy<Cell>.StrategyType.TYPE:
           match = cellsGrid.NextMatch(GetAllWithTypeStrategy(target), false);
           break;
-        case 5:
+        case MatchStrategy<Cell>.StrategyType.BOMB:
           match = cellsGrid.NextMatch(GetNearbyStrategy(target), false);
           break;
       }
@@ -751,23 +748,23 @@ namespace MatchThree.Managers
 
     public MatchInfo<Cell> MatchAllOtherTypes(Cell target, MatchStrategy<Cell> strategy)
     {
-      Cell swapedWith = strategy.Target;
+      Cell swappedWith = strategy.Target;
       CellModelGrid g = grid.CellModelsGrid;
       Grid2D<Cell> grid2d = g.Grid2D;
       Position limits = g.Grid2D.Size;
       // When the colour bomb was swapped with a coloured cell, the bomb itself is included and the
       // colour is taken from the cell it swapped with.
-      if (swapedWith.IsColored)
+      if (swappedWith.IsColored)
       {
         matches.Add(strategy.Target);
-        swapedWith = strategy.Target.LastSwappedWith;
+        swappedWith = strategy.Target.LastSwappedWith;
       }
 
       for (int i = 0; i < limits.X; i++)
       {
         for (int j = 0; j < limits.Y; j++)
         {
-          if (strategy.CanMatch(swapedWith, grid2d[i, j]))
+          if (strategy.CanMatch(swappedWith, grid2d[i, j]))
           {
             matches.Add(grid2d[i, j]);
           }
