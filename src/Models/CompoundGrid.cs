@@ -565,7 +565,7 @@ namespace MatchThree.Models
                 if (Time.timeSinceLevelLoad - lastHintTime > hintDelay)
                 {
                     lastHintTime = Time.timeSinceLevelLoad;
-                    cellGameObjectsGrid.HightlightPossibleMatch(possibleMatchInfo);
+                    cellGameObjectsGrid.HighlightPossibleMatch(possibleMatchInfo);
                 }
 
                 yield return Yielder.Get(0.01f);
@@ -594,7 +594,7 @@ namespace MatchThree.Models
             if (possibleMatchInfo != null && Time.timeSinceLevelLoad - lastHintTime > hintDelay)
             {
                 lastHintTime = Time.timeSinceLevelLoad;
-                cellGameObjectsGrid.HightlightPossibleMatch(possibleMatchInfo);
+                cellGameObjectsGrid.HighlightPossibleMatch(possibleMatchInfo);
             }
         }
 

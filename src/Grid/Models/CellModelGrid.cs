@@ -40,8 +40,7 @@ namespace MatchThree.Grid.Models
 
         public override void AddElement(Cell value)
         {
-            Cell cell = value as Cell;
-            base.AddElement(cell);
+            base.AddElement(value);
         }
 
         void SwapCells(Position firstPos, Position secondPos)
@@ -95,14 +94,14 @@ namespace MatchThree.Grid.Models
         {
             // Scans from the bottom index up to 0 and keeps the last non-null row seen, which is
             // the smallest one; an empty column returns Size.Y - 1.
-            int lastRow = grid.Size.Y - 1;
-            for (int i = lastRow; i >= 0; i--)
+            int minRow = grid.Size.Y - 1;
+            for (int i = minRow; i >= 0; i--)
             {
                 if (grid.Cells[colId, i] != null)
-                    lastRow = i;
+                    minRow = i;
             }
 
-            return lastRow;
+            return minRow;
         }
 
         /// <summary>
@@ -112,21 +111,18 @@ namespace MatchThree.Grid.Models
         {
             // Keeps the last non-null row seen while scanning upward, which is the largest one; an
             // empty column returns 0.
-            int firstRow = 0;
-            for (int i = firstRow; i < grid.Size.Y; i++)
+            int maxRow = 0;
+            for (int i = maxRow; i < grid.Size.Y; i++)
             {
                 if (grid.Cells[colId, i] != null)
-                    firstRow = i;
+                    maxRow = i;
             }
 
-            return firstRow;
+            return maxRow;
         }
 
         public override void SwapElements(Position firstPos, Position secondPos)
         {
-            var firstCell = Grid2D[firstPos.X, firstPos.Y];
-            var secondCell = Grid2D[secondPos.X, secondPos.Y];
-
             SwapCells(firstPos, secondPos);
         }
 
@@ -162,8 +158,6 @@ namespace MatchThree.Grid.Models
                                 if (!readOnly)
                                 {
                                     LastMatchesInfo.Add(matchInfo);
-                                    int stategyType = strategy.Type.TypeId;
-
                                     foreach (var matchedCell in matchInfo.Matches)
                                     {
                                         matchedCell.Match(matchInfo);
@@ -210,8 +204,6 @@ namespace MatchThree.Grid.Models
                         if (!readOnly)
                         {
                             LastMatchesInfo.Add(matchInfo);
-                            int stategyType = strategy.Type.TypeId;
-
                             foreach (var matchedCell in matchInfo.Matches)
                             {
                                 matchedCell.Match(matchInfo);
@@ -241,7 +233,7 @@ namespace MatchThree.Grid.Models
 
         #endregion
 
-        public override bool CanSwap(Position positionOne, Position positionTwo, int swapRamge = 1)
+        public override bool CanSwap(Position positionOne, Position positionTwo, int swapRange = 1)
         {
             var firstCell = grid[positionOne.X, positionOne.Y];
             var secondCell = grid[positionTwo.X, positionTwo.Y];
@@ -251,13 +243,13 @@ namespace MatchThree.Grid.Models
             bool isSecondDefault = secondCell.IsDefault || secondCell.IsMatched;
             
 
-            // The positions must share a row or a column and lie no more than swapRamge apart;
+            // The positions must share a row or a column and lie no more than swapRange apart;
             // with 1, (2,3) and (3,3) pass, (2,3) and (3,4) fail.
             bool isCellInSwapRange =
                 !(Mathf.Abs(positionOne.X - positionTwo.X) > 0 &&
                   Mathf.Abs(positionOne.Y - positionTwo.Y) > 0) &&
-                Mathf.Abs(positionOne.X - positionTwo.X) < swapRamge + 1 &&
-                Mathf.Abs(positionOne.Y - positionTwo.Y) < swapRamge + 1;
+                Mathf.Abs(positionOne.X - positionTwo.X) < swapRange + 1 &&
+                Mathf.Abs(positionOne.Y - positionTwo.Y) < swapRange + 1;
 
             // Swaps between two colored cells, or a colored and a delivery cell, are refused, as
             // are two delivery cells.

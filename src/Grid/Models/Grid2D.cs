@@ -15,17 +15,17 @@ namespace MatchThree.Grid.Models
         private int columnCount;
         private int rowCount;
 
-        private Models.Position prettySize;
+        private Models.Position size;
         private T[,] cells;
 
         /// <summary>
         /// The first argument is the column count, the second the row count.
         /// </summary>
-        public Grid2D(int i, int j)
+        public Grid2D(int columnCount, int rowCount)
         {
-            this.columnCount = i;
-            this.rowCount = j;
-            this.prettySize = new Models.Position(columnCount, rowCount);
+            this.columnCount = columnCount;
+            this.rowCount = rowCount;
+            this.size = new Models.Position(columnCount, rowCount);
             this.cells = new T[columnCount, rowCount];
         }
 
@@ -41,7 +41,7 @@ namespace MatchThree.Grid.Models
         {
             get
             {
-                return prettySize;
+                return size;
             }
         }
 
@@ -149,10 +149,8 @@ namespace MatchThree.Grid.Models
             T oldFirst = cells[firstPos.X, firstPos.Y];
             T oldSecond = cells[secondPos.X, secondPos.Y];
 
-            T oldFirst2 = oldFirst;
-
             SetElementAt(firstPos.X, firstPos.Y, oldSecond);
-            SetElementAt(secondPos.X, secondPos.Y, oldFirst2);
+            SetElementAt(secondPos.X, secondPos.Y, oldFirst);
         }
 
         public void SetElementAt(int column, int row, T value)

@@ -17,7 +17,7 @@ namespace MatchThree.Grid.Models
         {
         }
 
-        public void HightlightPossibleMatch(MatchInfo<Cell> possibleMatch)
+        public void HighlightPossibleMatch(MatchInfo<Cell> possibleMatch)
         {
             foreach (Cell match in possibleMatch.Matches)
             {
@@ -29,7 +29,7 @@ namespace MatchThree.Grid.Models
         /// Ignores both positions and the range. A swap is allowed only when no matcher is running
         /// and no cell is busy.
         /// </summary>
-        public override bool CanSwap(Position positionOne, Position positionTwo, int swapRamge = 1)
+        public override bool CanSwap(Position positionOne, Position positionTwo, int swapRange = 1)
         {
             return !IsRunningMatching() && !AreCellsBusy();
         }

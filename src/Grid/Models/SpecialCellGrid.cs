@@ -31,21 +31,21 @@ namespace MatchThree.Grid.Models
         {
             SpecialCell one = grid[positionOne.X, positionOne.Y];
             SpecialCell two = grid[positionTwo.X, positionTwo.Y];
-            bool isOneBlocker = one == null;
-            bool isTwoBlocker = two == null;
+            bool isOneFree = one == null;
+            bool isTwoFree = two == null;
 
-            if (!isOneBlocker)
+            if (!isOneFree)
             {
-                isOneBlocker = !one.ShouldBlockSwap || !one.IsAlive;
-            };
+                isOneFree = !one.ShouldBlockSwap || !one.IsAlive;
+            }
             
-            if (!isTwoBlocker)
+            if (!isTwoFree)
             {
-                isTwoBlocker = !two.ShouldBlockSwap || !two.IsAlive;
-            };
+                isTwoFree = !two.ShouldBlockSwap || !two.IsAlive;
+            }
             
 
-            return isOneBlocker && isTwoBlocker;
+            return isOneFree && isTwoFree;
         }
 
         protected override SpecialCell CreateItem(int col, int row)
