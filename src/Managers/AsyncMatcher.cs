@@ -358,7 +358,8 @@ namespace MatchThree.Managers
       MatchStrategy<Cell>.Bounds bounds = new MatchStrategy<Cell>.Bounds();
       bounds.Min = new Position(target.X, target.Y);
       bounds.Max = new Position(target.X + 1, target.Y + 1);
-      // HORIZONTAL_BOMB clears the row, VERTICAL_BOMB the column, and BOTH_AXIS both. Any other id returns null.
+      // HORIZONTAL_BOMB clears the row, VERTICAL_BOMB the column, and BOTH_AXIS both. Any other id
+      // returns null.
       switch (axisMatchType.TypeId)
       {
         case MatchStrategy<Cell>.StrategyType.HORIZONTAL_BOMB:

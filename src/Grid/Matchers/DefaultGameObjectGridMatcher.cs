@@ -44,7 +44,7 @@ namespace MatchThree.Grid.Matchers
             List<Cell> match = matchInfo.Matches;
             if (matchNeedsFolding)
             { 
-                Foldmatch(matchInfo.MatchInitiator, match);
+                FoldMatch(matchInfo.MatchInitiator, match);
             }
             else
             {
@@ -60,7 +60,7 @@ namespace MatchThree.Grid.Matchers
         /// </summary>
         public override void OnFrameUpdate()
         {
-            // fold when we have finised the fold animations of the cells
+            // fold when we have finished the fold animations of the cells
             if (isPerforming
                 && !grid.AreCellsBusy()
                 && matchNeedsFolding)
@@ -82,9 +82,8 @@ namespace MatchThree.Grid.Matchers
             for (int i = 0; i < match.Count; ++i)
             {
                 Cell cell = match[i];
-                CellBehaviour cellBehavioiur = grid.Grid2D[cell.X, cell.Y];
-                GameObject cellGO = cellBehavioiur.gameObject;
-                cellBehavioiur.Match(false);
+                CellBehaviour cellBehaviour = grid.Grid2D[cell.X, cell.Y];
+                cellBehaviour.Match(false);
             }
         }
 
@@ -92,22 +91,21 @@ namespace MatchThree.Grid.Matchers
         /// Folding starts at the cell that set off the match, and every connected matched cell
         /// collapses toward it.
         /// </summary>
-        public void Foldmatch(Cell start, List<Cell> matches)
+        public void FoldMatch(Cell start, List<Cell> matches)
         {
-            CellBehaviour cellBehaviour = grid.Grid2D[start.X, start.Y];
             start.Fold();
             FoldAll(start, matches);
         }
 
         /// <summary>
-        /// Depth-first over orthogonal neighbours in the match. Cell.Fold presumably clears
+        /// Depth-first over orthogonal neighbours in the match. Cell.Fold clears
         /// IsFoldable, which stops the recursion from revisiting cells. Each recursive level
         /// overwrites foldTarget, so the initiator is the one left; a folded cell matches when its
         /// fold ends, the initiator in OnFrameUpdate.
         /// </summary>
         private void FoldAll(Cell start, List<Cell> matches)
         {
-            List<Cell> foldedPositions = new List<Cell>();
+            List<Cell> foldedCells = new List<Cell>();
             Cell up = matches.FirstOrDefault(cell => cell.X == start.X && cell.Y == start.Y + 1);
             Cell down = matches.FirstOrDefault(cell => cell.X == start.X && cell.Y == start.Y - 1);
             Cell left = matches.FirstOrDefault(cell => cell.X == start.X - 1 && cell.Y == start.Y);
@@ -116,32 +114,32 @@ namespace MatchThree.Grid.Matchers
             {
                 up.Fold();
                 FoldAll(up, matches);
-                foldedPositions.Add(up);
+                foldedCells.Add(up);
             }
             if (down != null && down.IsFoldable)
             {
                 down.Fold();
                 FoldAll(down, matches);
-                foldedPositions.Add(down);
+                foldedCells.Add(down);
             }
             if (left != null && left.IsFoldable)
             {
                 left.Fold();
                 FoldAll(left, matches);
-                foldedPositions.Add(left);
+                foldedCells.Add(left);
             }
             if (right != null && right.IsFoldable)
             {
                 right.Fold();
                 FoldAll(right, matches);
-                foldedPositions.Add(right);
+                foldedCells.Add(right);
             }
-            foreach (Cell position in foldedPositions)
+            foreach (Cell folded in foldedCells)
             {
-                CellBehaviour cb = grid.Grid2D[position.X, position.Y];
+                CellBehaviour cellBehaviour = grid.Grid2D[folded.X, folded.Y];
                 // Each folded neighbour animates toward its parent start cell, not straight to the
                 // initiator.
-                cb.Fold(grid.Grid2D[start.X, start.Y].gameObject);
+                cellBehaviour.Fold(grid.Grid2D[start.X, start.Y].gameObject);
             }
             foldTarget = grid.Grid2D[start.X, start.Y];
         }

@@ -5,7 +5,7 @@ using MatchThree.Models;
 namespace MatchThree.Grid.Matchers
 {
     /// <summary>
-    /// Base gird matcher class for grids that contain GameObjects.
+    /// Base grid matcher class for grids that contain GameObjects.
     /// </summary>
     public abstract class GameObjectGridMatcher
     {
