@@ -18,8 +18,8 @@ namespace MatchThree.Models.Factories{
                 objectSize = ObjectPool.Instance.GetCellSize();
                 // Centres a maxCol by maxRow block on gridCenter. Example: cell width 1, maxCol 8,
                 // centre x 0 gives first column x -3.5.
-                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*(float)(maxCol))/2f + objectSize.x/2f,
-                    gridCenter.y - (objectSize.y*(float)(maxRow))/2f + objectSize.y/2f);
+                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*maxCol)/2f + objectSize.x/2f,
+                    gridCenter.y - (objectSize.y*maxRow)/2f + objectSize.y/2f);
             }
             public override PoolableGameObject CreateGridObject(int column, int row){
                 Cell currentGridCell = this.grid.CellModelsGrid.Grid2D[column, row];

@@ -30,8 +30,8 @@ namespace MatchThree.Models.Factories{
                 this.spawnOffset = spawnOffset;
 
                 this.objectSize = ObjectPool.Instance.GetCellSize();
-                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*(float)(maxCol))/2f + objectSize.x/2f,
-                    gridCenter.y - (objectSize.y*(float)(maxRow))/2f + objectSize.y/2f);
+                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*maxCol)/2f + objectSize.x/2f,
+                    gridCenter.y - (objectSize.y*maxRow)/2f + objectSize.y/2f);
 
                 // Shrinks the orthographic size by the smaller viewport coordinate of the first
                 // cell. The vertical case keeps a 0.05 viewport margin, so it must run after

@@ -75,7 +75,6 @@ namespace MatchThree.Models.Factories{
 					}
 				}
 	
-                SpecialCell specialCell = this.grid.SpecialCellModelsGrid.Grid2D[column, row];
 				Cell cell = new Cell("default", column, row, 1, 10);
 
                 // Unreachable cells stay "default" and are never registered in the counts.
@@ -86,7 +85,6 @@ namespace MatchThree.Models.Factories{
 				
                 float randomRange = UnityEngine.Random.Range(0, 1f);
 
-                string leastCreatedType = GetLeastCreatedType();
                 int index = UnityEngine.Random.Range(0, cellTypes.Length);
                 cell.Type = cellTypes[index];
 
@@ -121,24 +119,24 @@ namespace MatchThree.Models.Factories{
                                 List<Quest> quests = QuestsController.Instance.Quests;
                                 foreach(Quest quest in quests){
                                     if(quest is DeliveryQuest){
-                                        int randomProbabilety = UnityEngine.Random.Range(0, 100);
-                                        System.Random rnd = new System.Random(randomProbabilety);
+                                        int randomSeed = UnityEngine.Random.Range(0, 100);
+                                        System.Random rnd = new System.Random(randomSeed);
                                         DeliveryQuest deliveryQuest = quest as DeliveryQuest;
                                         if(deliveryQuest.IsComplete())
                                             continue;
                                         int countOfTypeNotDelivered = 0;
-                                        int halfOf100 = 50;
+                                        int chance = 50;
                                         int randomNumber = rnd.Next(100);
                                         countOfTypeNotDelivered = typesCreated[deliveryQuest.Type];
                                         if(countOfTypeNotDelivered > 0){
                                             // Chance is 50 divided by the live count plus one.
                                             // Example: 3 live gives 12, so randomNumber under 12
                                             // out of 100.
-                                            halfOf100 /= countOfTypeNotDelivered+1;
+                                            chance /= countOfTypeNotDelivered+1;
                                         }
                                         // Also capped by the items still needed and by fewer than
                                         // 4 already on the board.
-                                        if(randomNumber < halfOf100 && countOfTypeNotDelivered < deliveryQuest.ItemsLeft && countOfTypeNotDelivered < 4){
+                                        if(randomNumber < chance && countOfTypeNotDelivered < deliveryQuest.ItemsLeft && countOfTypeNotDelivered < 4){
                                             cell.Type = deliveryQuest.Type;
                                             cell.IsDelivery = true;
                                             this.hasSpawnedDelivery = true;

@@ -16,8 +16,8 @@ namespace MatchThree.Models.Factories{
                 this.grid = grid;
 
                 objectSize = ObjectPool.Instance.GetCellSize();
-                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*(float)(maxCol))/2f + objectSize.x/2f,
-                    gridCenter.y - (objectSize.y*(float)(maxRow))/2f + objectSize.y/2f);
+                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*maxCol)/2f + objectSize.x/2f,
+                    gridCenter.y - (objectSize.y*maxRow)/2f + objectSize.y/2f);
             }
             public override UnitySpecialCellBehaviour CreateGridObject(int column, int row){
                 SpecialCell specialCell = this.grid.Grid2D[column, row];
@@ -34,9 +34,7 @@ namespace MatchThree.Models.Factories{
                 Vector2 objectPosition = new Vector2(gridStartPosition.x + specialCell.X*objectSize.x,
                     gridStartPosition.y + specialCell.Y*objectSize.y);
 
-                UnitySpecialCellBehaviour gridObject = null;
-
-                gridObject = ObjectPool.Instance.GetObject(specialCell.Type) as UnitySpecialCellBehaviour;
+                UnitySpecialCellBehaviour gridObject = ObjectPool.Instance.GetObject(specialCell.Type) as UnitySpecialCellBehaviour;
 
                 gridObject.transform.position = objectPosition;
                 gridObject.Bind(specialCell);

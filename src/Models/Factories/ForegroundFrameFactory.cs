@@ -20,8 +20,8 @@ namespace MatchThree.Models.Factories{
                 objectSize = ObjectPool.Instance.GetCellSize();
                 // Vertical centring uses maxRow-1 while horizontal uses maxCol, so the two axes
                 // are offset differently.
-                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*(float)(maxCol))/2f + objectSize.x/2f,
-                    gridCenter.y - (objectSize.y*(float)(maxRow-1))/2f + objectSize.y/2f);
+                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*maxCol)/2f + objectSize.x/2f,
+                    gridCenter.y - (objectSize.y*(maxRow-1))/2f + objectSize.y/2f);
                 this.maxCol = maxCol;
                 this.maxRow = maxRow;
             }

@@ -18,8 +18,8 @@ namespace MatchThree.Models.Factories{
                 this.container = container;
 
                 objectSize = ObjectPool.Instance.GetCellSize();
-                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*(float)(maxCol))/2f + objectSize.x/2f,
-                    gridCenter.y - (objectSize.y*(float)(maxRow-1))/2f + objectSize.y/2f);
+                this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x*maxCol)/2f + objectSize.x/2f,
+                    gridCenter.y - (objectSize.y*(maxRow-1))/2f + objectSize.y/2f);
                 this.maxCol = maxCol;
                 this.maxRow = maxRow;
             }
@@ -78,12 +78,12 @@ namespace MatchThree.Models.Factories{
             /// The first matching side becomes the root; later sides are pooled children placed at
             /// its origin.
             /// </summary>
-            private PoolableGameObject CreateFramePart(int i, int j, Direction direction, ObjectPool.ObjectType frameType, ref PoolableGameObject currentFrame, Cell cellInDirection){
+            private PoolableGameObject CreateFramePart(int col, int row, Direction direction, ObjectPool.ObjectType frameType, ref PoolableGameObject currentFrame, Cell cellInDirection){
                 // Sides past the outermost column or row are skipped.
-                if(i == maxCol && direction == Direction.RIGHT || i == 0 && direction == Direction.LEFT){
+                if(col == maxCol && direction == Direction.RIGHT || col == 0 && direction == Direction.LEFT){
                     return currentFrame;
                 }
-                if(j == maxRow && direction == Direction.UP || j == 0 && direction == Direction.DOWN){
+                if(row == maxRow && direction == Direction.UP || row == 0 && direction == Direction.DOWN){
                     return currentFrame;
                 }
 

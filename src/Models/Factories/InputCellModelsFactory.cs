@@ -15,8 +15,7 @@ namespace MatchThree.Models.Factories
         }
 
         public override InputCell CreateGridObject(int column, int row){
-            InputCell inputCell = new InputCell(column, row);
-            return inputCell;
+            return new InputCell(column, row);
         }
 
         /// <summary>

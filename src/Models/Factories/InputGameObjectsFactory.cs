@@ -20,8 +20,8 @@ namespace MatchThree.Models.Factories
             objectSize = ObjectPool.Instance.GetCellSize();
             // Uses the same centring formula as the cell factories, so other objects can read
             // their positions from these tiles.
-            this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x * (float)(maxCol)) / 2f + objectSize.x / 2f,
-                                                 gridCenter.y - (objectSize.y * (float)(maxRow)) / 2f + objectSize.y / 2f);
+            this.gridStartPosition = new Vector2(gridCenter.x - (objectSize.x * maxCol) / 2f + objectSize.x / 2f,
+                                                 gridCenter.y - (objectSize.y * maxRow) / 2f + objectSize.y / 2f);
         }
 
         public override InputCellBehaviour CreateGridObject(int column, int row)
