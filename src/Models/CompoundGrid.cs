@@ -61,7 +61,7 @@ namespace MatchThree.Models
 
         private float lastHintTime;
 
-        private ThreadController asyncMatcher;
+        private ThreadController threadController;
 
         public class MatchState
         {
@@ -91,20 +91,18 @@ namespace MatchThree.Models
             public override bool Equals(System.Object obj)
             {
                 // If parameter is null return false.
-                if ((System.Object)obj == null || !(obj is MatchState))
+                if (obj == null || !(obj is MatchState))
                 {
                     return false;
                 }
 
                 MatchState p = (MatchState)obj;
-                if ((object)this == obj)
+                if (this == obj)
                     return true;
 
                 // Equality is by the numeric state, so separately constructed instances with the
                 // same code are equal.
-                bool aResult = Equals(this.State, p.State);
-
-                return (aResult);
+                return Equals(this.State, p.State);
             }
 
             public override int GetHashCode()
@@ -214,7 +212,7 @@ namespace MatchThree.Models
                 for(var i = 0; i < delayedMatches.Count; i++)
                 {
                     var match = delayedMatches[i];
-                    var target = match.Strategy.Target as Cell;
+                    var target = match.Strategy.Target;
                     if(target.Equals(matchedCell))
                     {
                         removeAtIndex = i;
@@ -222,8 +220,6 @@ namespace MatchThree.Models
                         break;
                     }
                 }
-
-                var matchInfo = matchedCell.MatchInfo;
 
                 // A cell marked to become a power-up is replaced by a freshly spawned cell in its
                 // slot.
@@ -366,9 +362,6 @@ namespace MatchThree.Models
 
         public void SwapCells(Position firstPos, Position secondPos)
         {
-            Cell secondCell = cellModelsGrid.Grid2D[secondPos.X, secondPos.Y];
-            Cell firstCell = cellModelsGrid.Grid2D[firstPos.X, firstPos.Y];
-
             cellGameObjectsGrid.SwapElements(firstPos, secondPos);
             cellModelsGrid.SwapElements(firstPos, secondPos);
         }
@@ -377,7 +370,7 @@ namespace MatchThree.Models
         {
             EventManager.Subscribe(onCellMatched);
 
-            asyncMatcher = AbstractController<ThreadController>.Instance;
+            threadController = AbstractController<ThreadController>.Instance;
 
             foreach (var grid in allGrids)
             {
@@ -407,7 +400,6 @@ namespace MatchThree.Models
 
         public void OnAsyncMatchEnd(List<MatchInfo<Cell>> matches, List<MatchInfo<Cell>> delayedMatches, MatchInfo<Cell> possibleMatchInfo)
         {
-            var hasMatches = matches.Count > 0 || delayedMatches.Count > 0;
             this.possibleMatchInfo = possibleMatchInfo;
 
             foreach (var match in matches)
@@ -432,7 +424,7 @@ namespace MatchThree.Models
             matchState = MatchState.RUNNING;
             lastHintTime = Time.timeSinceLevelLoad;
             // The result arrives later through OnAsyncMatchEnd, which sets the state to COMPLETED.
-            asyncMatcher.PowerUpMatchAsync(OnAsyncMatchEnd, powerUpType, cellForPowerUp);
+            threadController.PowerUpMatchAsync(OnAsyncMatchEnd, powerUpType, cellForPowerUp);
             StartMatch();
         }
 
@@ -442,7 +434,7 @@ namespace MatchThree.Models
 
             matchState = MatchState.RUNNING;
             lastHintTime = Time.timeSinceLevelLoad;
-            asyncMatcher.DefaultMatchAsync(OnAsyncMatchEnd, shouldDelay: delayMatches);
+            threadController.DefaultMatchAsync(OnAsyncMatchEnd, shouldDelay: delayMatches);
         }
 
         public void MatchPowerUp(Cell.SpecialType powerUpType, Cell cellForPowerUp)
@@ -869,7 +861,7 @@ namespace MatchThree.Models
             var grid = cellModelsGrid.Grid2D;
             var maxCol = grid.Size.X;
             var maxRow = grid.Size.Y;
-            var swapableDirections = new List<Direction>();
+            var swappableDirections = new List<Direction>();
             var swappedCells = new List<Cell>();
 
             for (var currentCol = 0; currentCol < maxCol; currentCol++)
@@ -901,27 +893,27 @@ namespace MatchThree.Models
                         if (nextCell != null && cellModelsGrid.CanSwap(current.Position, nextCell.Position)
                                 && specialCellModelsGrid.CanSwap(current.Position, nextCell.Position))
                         {
-                            swapableDirections.Add(direction);
+                            swappableDirections.Add(direction);
                         }
                     }
 
-                    if(swapableDirections.Count > 0)
+                    if(swappableDirections.Count > 0)
                     {
                         int rng = UnityEngine.Random.Range(0, 100);
                         Cell nextCellInRngDirection = null;
-                        foreach (var direction in swapableDirections)
+                        foreach (var direction in swappableDirections)
                         {
                             // The last swappable direction is taken whatever the roll, so a swap
                             // always happens once any direction is open. For example, with only UP
                             // and DOWN open, a roll of 70 still picks DOWN.
-                            if(rng < deliverySwapDirectionDistribution[direction] || swapableDirections.IndexOf(direction) == (swapableDirections.Count - 1))
+                            if(rng < deliverySwapDirectionDistribution[direction] || swappableDirections.IndexOf(direction) == (swappableDirections.Count - 1))
                             {
                                 nextCellInRngDirection =  cellModelsGrid.NextInDirection(current.X, current.Y, direction);
                                 SwapCells(current.Position, nextCellInRngDirection.Position);
                                 swappedCells.Add(current);
                                 // The list is shared across cells, so it must be emptied before
                                 // the next delivery piece is examined.
-                                swapableDirections.Clear();
+                                swappableDirections.Clear();
                                 yield return WaitForUI();
                                 break;
                             }
@@ -959,7 +951,6 @@ namespace MatchThree.Models
         public Cell NearestUnmatched(Cell cell)
         {
             var grid = cellModelsGrid.Grid2D;
-            var specialGrid = specialCellModelsGrid.Grid2D;
 
             // The search runs upward from the cell's own row. Only rows above it can supply a
             // replacement.
@@ -1001,13 +992,10 @@ namespace MatchThree.Models
         /// </summary>
         private bool HasBlockerInBetween(int col, int startRow, int endRow)
         {
-            var startAt = startRow;
-            var endAt = endRow;
-            var colToCheck = col;
             var specialGrid = specialCellModelsGrid.Grid2D;
-            for(var i = startAt; i < endAt; i++)
+            for(var i = startRow; i < endRow; i++)
             {
-                var cell = specialGrid[colToCheck, i];
+                var cell = specialGrid[col, i];
                 if (cell != null && cell.IsAlive && cell.IsBlocker)
                 {
                     return true;
@@ -1018,13 +1006,10 @@ namespace MatchThree.Models
 
         private bool HasSpecialColumnInBetween(int col, int startRow, int endRow, string specialType)
         {
-            var startAt = startRow;
-            var endAt = endRow;
-            var colToCheck = col;
             var specialGrid = specialCellModelsGrid.Grid2D;
-            for(var i = startAt; i < endAt; i++)
+            for(var i = startRow; i < endRow; i++)
             {
-                var cell = specialGrid[colToCheck, i];
+                var cell = specialGrid[col, i];
                 if (cell != null && cell.IsAlive && cell.Type.Equals(specialType))
                 {
                     return true;
@@ -1049,7 +1034,7 @@ namespace MatchThree.Models
 
         public bool HasMatches(Cell target, int howMany = 1)
         {
-            return asyncMatcher.HasMatches(target, howMany);
+            return threadController.HasMatches(target, howMany);
         }
 
         public Vector2 CellToWorldPosition (Cell cell) {

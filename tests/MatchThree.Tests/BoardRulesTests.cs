@@ -125,7 +125,7 @@ namespace MatchThree.Tests
                 Random.InitState(seed);
                 CompoundGrid board = NewBoard(8, 8);
                 // What CompoundGrid.Create does before it builds the views.
-                SetField(board, "asyncMatcher", ThreadController.Instance);
+                SetField(board, "threadController", ThreadController.Instance);
                 board.CellModelsGrid.Create();
 
                 Assert.Empty(MatchOnThread());
