@@ -64,9 +64,9 @@ namespace MatchThree.Behaviours
                     AudioController.Instance.PlayBossAudioClip(deathSound);
                 }
             });
-            var startY = MatchGridController.Instance.Grid.CellModelsGrid.Size().Y;
+            var rowCount = MatchGridController.Instance.Grid.CellModelsGrid.Size().Y;
             // make middle of BOSS view panel
-            transform.position = new Vector2(0, startY % 2 == 0 ? 0: 0.5f);
+            transform.position = new Vector2(0, rowCount % 2 == 0 ? 0: 0.5f);
         }
 
         private void OnDestroy()

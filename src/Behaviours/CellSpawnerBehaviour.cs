@@ -39,7 +39,7 @@ namespace MatchThree.Behaviours
                 {
                     var currentTask = cellsToDeliver.Dequeue();
                     currentTask.CellToDeliver.SetActive(true);
-                    // releasePoint is computed here but no shown code reads it.
+                    // releasePoint is computed here but nothing reads it.
                     releasePoint = transform.position;
                     releasePoint.y -= ObjectPool.Instance.GetCellSize().y;
                     currentTask.CellToDeliver.Fall(currentTask.Destination);

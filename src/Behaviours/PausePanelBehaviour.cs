@@ -56,9 +56,9 @@ namespace MatchThree.Behaviours {
 
         void UpdateLoopSoundBtnImage()
         {
-            var isMuteSound = GameDataController.Instance.IsLoopMuted;
+            var isMuteLoop = GameDataController.Instance.IsLoopMuted;
 
-            loopSoundToggle.sprite = isMuteSound ? loopSoundOff : loopSoundOn;
+            loopSoundToggle.sprite = isMuteLoop ? loopSoundOff : loopSoundOn;
         }
 
 

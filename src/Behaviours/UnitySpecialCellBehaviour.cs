@@ -1,6 +1,7 @@
 using System;
 using MatchThree.Board.Events;
 using MatchThree.Grid.Models;
+using MatchThree.Models;
 using UnityEngine;
 using FS.Events;
 
@@ -43,15 +44,15 @@ namespace MatchThree.Behaviours
 					isSelectedCell ||
 					(
 						isCellMatchableFromDistance &&
-						matchedCell.MatchInfo.Strategy.Type.TypeId == 0
+						matchedCell.MatchInfo.Strategy.Type.TypeId == MatchStrategy<Cell>.StrategyType.DEFAULT
 					)
 
 				)
 				{
-					// Neighbour matches count only when the matched cell's strategy TypeId is 0;
+					// Neighbour matches count only when the matched cell's strategy TypeId is DEFAULT;
 					// its own position always counts.
 					Model.Life--;
-					EventManager.FireEvent(new SpecialCellMatchedEvent(this.Model as SpecialCell));
+					EventManager.FireEvent(new SpecialCellMatchedEvent(model));
 					Destroy();
 				}
 			};
