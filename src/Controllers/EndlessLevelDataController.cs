@@ -178,7 +178,7 @@ namespace MatchThree.Controllers
 
 		private bool ShouldSpawnSpecialType(int column, int row, TypeSpawnInfo typeInfo, Dictionary<string, List<Position>> positionsTakenByType)
 		{
-			bool hasAdjacent = HasAdjecentOfType(column, row, typeInfo.typeName, positionsTakenByType);
+			bool hasAdjacent = HasAdjacentOfType(column, row, typeInfo.typeName, positionsTakenByType);
 			bool containsKey = positionsTakenByType.ContainsKey(typeInfo.typeName);
 
 			float random = UnityEngine.Random.Range(0, 1.0f);
@@ -198,13 +198,13 @@ namespace MatchThree.Controllers
 			return false;
 		}
 
-		private bool HasAdjecentOfType(int column, int row, string typeName, Dictionary<string, List<Position>> positionsTakenByType)
+		private bool HasAdjacentOfType(int column, int row, string typeName, Dictionary<string, List<Position>> positionsTakenByType)
 		{
 			int columns = levelSize.X;
 			int rows = levelSize.Y;
 
 			// Checks neighbours of all four mirrored positions, matching how spawns are stored.
-			List<Position> positionList = new List<Position>
+			List<Position> mirroredPositions = new List<Position>
 			{
 				new Position(column, row),
 				new Position(column, rows - 1 - row),
@@ -217,13 +217,13 @@ namespace MatchThree.Controllers
 				List<Position> positions = positionsTakenByType[typeName];
 				foreach (Position pos in positions)
 				{
-					foreach (Position occupiedPosition in positionList)
+					foreach (Position mirrored in mirroredPositions)
 					{
 						if (
-							pos.X == occupiedPosition.X - 1 && pos.Y == occupiedPosition.Y ||
-							pos.X == occupiedPosition.X + 1 && pos.Y == occupiedPosition.Y ||
-							pos.X == occupiedPosition.X && pos.Y == occupiedPosition.Y - 1 ||
-							pos.X == occupiedPosition.X && pos.Y == occupiedPosition.Y + 1
+							pos.X == mirrored.X - 1 && pos.Y == mirrored.Y ||
+							pos.X == mirrored.X + 1 && pos.Y == mirrored.Y ||
+							pos.X == mirrored.X && pos.Y == mirrored.Y - 1 ||
+							pos.X == mirrored.X && pos.Y == mirrored.Y + 1
 						)
 						{
 							return true;

@@ -160,9 +160,9 @@ namespace MatchThree.Controllers
                 Score += total;
                 ShowScore(where, total, color);
 
-                // Only strategy type id 0 feeds the streak, which DisplayStreak reads and clears
+                // Only the DEFAULT strategy id feeds the streak, which DisplayStreak reads and clears
                 // on every grid refresh.
-                if (info.Strategy.Type.TypeId.Equals(0))
+                if (info.Strategy.Type.TypeId.Equals(MatchStrategy<Cell>.StrategyType.DEFAULT))
                 {
                     CurrentStreak += total;
                 }
@@ -221,11 +221,11 @@ namespace MatchThree.Controllers
         /// </summary>
         void SpawnStars()
         {
-            float screenWidth = progressImage.rectTransform.sizeDelta.x;
+            float barWidth = progressImage.rectTransform.sizeDelta.x;
 
-            float oneStarWidth = screenWidth * ((levelData.OneStarScore * 1.0f) / levelData.ThreeStarsScore);
-            float twoStarsWidth = screenWidth * ((levelData.TwoStarsScore * 1.0f) / levelData.ThreeStarsScore);
-            float threeStarsWidth = screenWidth;
+            float oneStarWidth = barWidth * ((levelData.OneStarScore * 1.0f) / levelData.ThreeStarsScore);
+            float twoStarsWidth = barWidth * ((levelData.TwoStarsScore * 1.0f) / levelData.ThreeStarsScore);
+            float threeStarsWidth = barWidth;
 
             int[] xPos = new int[]
             {

@@ -12,10 +12,7 @@ namespace MatchThree.Events
             this.quest = quest;
         }
 
-        /// <summary>
-        /// Despite its name this returns the quest itself, not a flag.
-        /// </summary>
-        public Quest IsComplete{
+        public Quest Quest{
             get{ return quest; }
         }
     }

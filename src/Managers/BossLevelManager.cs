@@ -99,7 +99,7 @@ namespace MatchThree.Managers
             yield return null;
         }
 
-        public override void OnQuestsComplete(List<Quest> quest)
+        public override void OnQuestsComplete(List<Quest> quests)
         {
             // This event can fire while some quests are still open; the laser fires only once all
             // of them are done.

@@ -39,8 +39,7 @@ namespace MatchThree.Managers
         {
             currentLevel = GameDataController.Instance.GetCurrentLevel();
             onQuestsComplete = (evnt) => { OnQuestsComplete(evnt.Quests); };
-            List<Quest> q = LevelDataController.Instance.GetQuests(currentLevel);
-            QuestsController.Instance.Initialize(q);
+            QuestsController.Instance.Initialize(LevelDataController.Instance.GetQuests(currentLevel));
             ProgressController.Instance.Initialize(CurrentLevelData());
             EventManager.Subscribe(onQuestsComplete);
         }
@@ -49,7 +48,7 @@ namespace MatchThree.Managers
         {
             // LevelData is cached in ObjectTransferController under "default" plus the level
             // number, for example "default12", so replays reuse the parsed data.
-            string key = ("default" + currentLevel).ToString();
+            string key = "default" + currentLevel;
             LevelData data = ObjectTransferController.Instance.GetObject(key) as LevelData;
             if (data == null)
             {
@@ -88,9 +87,8 @@ namespace MatchThree.Managers
             {
                 yield return null;
             }
-            // Integer division applies if RemainingProgress is an int. With a count of zero, an
-            // int division throws and a float division gives NaN. Example: remaining 10 over 4
-            // power-ups gives ratio 2 (int), adding floor(4*2)=8 progress.
+            // RemainingProgress is a float, so the ratio keeps its fraction: remaining 10 over 4
+            // power-ups gives 2.5, adding floor(4*2.5)=10 progress. A count of zero gives NaN.
             int bonusPowerUpsToSpawn = ProgressController.Instance.RemainingProgressToPowerUpCount;
             float ratio = ProgressController.Instance.RemainingProgress / bonusPowerUpsToSpawn;
             ProgressController.Instance.AddProgress(Mathf.FloorToInt(bonusPowerUpsToSpawn * ratio));

@@ -33,7 +33,7 @@ namespace MatchThree.Managers
 
         private const int X_SIZE_CSV_INDEX = 1;
         private const int Y_SIZE_CSV_INDEX = 2;
-        private const int CELLS_SIZE_CSV_INDEX = 3;
+        private const int CELLS_CSV_INDEX = 3;
         /// <summary>
         /// The column order in the file is not the order of the constants below: win type is column
         /// 4, end value 5, end type 6.
@@ -88,7 +88,7 @@ namespace MatchThree.Managers
             int ySize = int.Parse(fields[Y_SIZE_CSV_INDEX]);
             Position gridBounds = new Position(xSize, ySize);
 
-            string cellsToSpawn = fields[CELLS_SIZE_CSV_INDEX];
+            string cellsToSpawn = fields[CELLS_CSV_INDEX];
             Dictionary<string, List<Position>> cellsPositions = new Dictionary<string, List<Position>>();
             foreach (string cell in cellTypes)
             {
@@ -122,12 +122,12 @@ namespace MatchThree.Managers
                 return cells;
             }
             int firstCellIndex = input.LastIndexOf(type) + type.Length + 1;
-            string tempString = input.Substring(firstCellIndex);
-            for (int i = 0; i < tempString.Length; i++)
+            string afterType = input.Substring(firstCellIndex);
+            for (int i = 0; i < afterType.Length; i++)
             {
-                if (!char.IsLetter(tempString[i]))
+                if (!char.IsLetter(afterType[i]))
                 {
-                    cells += tempString[i];
+                    cells += afterType[i];
                 }
                 else
                 {
