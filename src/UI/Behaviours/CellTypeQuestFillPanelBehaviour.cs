@@ -56,7 +56,7 @@ namespace MatchThree.UI.Behaviours
                     {
                         q.Aquire(1);
                         // Fill fraction of acquired over required; with 3 of 12 the bar reads
-                        // 0.25, provided these values are not integers.
+                        // 0.25.
                         questProgressFillImage.fillAmount = q.Aquired / q.HowMany;
 
                         if (q.IsComplete())

@@ -108,19 +108,19 @@ namespace MatchThree.UI.Behaviours
 
                 foreach (Transform child in transform)
                 {
-                    foreach (Transform child1 in child)
+                    foreach (Transform grandchild in child)
                     {
-                        if (child1.name.Equals(levelBtn))
+                        if (grandchild.name.Equals(levelBtn))
                         {
-                            var images = child1.GetComponentsInChildren<Image>();
+                            var images = grandchild.GetComponentsInChildren<Image>();
 
                             // Depends on the Image order in the button prefab: index 1 is the
                             // stars and index 2 is the lock, index 0 being the button's own image.
                             components[idx].StarsImg = images[1];
                             components[idx].LockImg = images[2];
-                            components[idx].LevelNumber = child1.GetComponentInChildren<TextMeshProUGUI>();
-                            components[idx].Root = child1.gameObject;
-                            components[idx].Button = child1.GetComponent<Button>();
+                            components[idx].LevelNumber = grandchild.GetComponentInChildren<TextMeshProUGUI>();
+                            components[idx].Root = grandchild.gameObject;
+                            components[idx].Button = grandchild.GetComponent<Button>();
 
                             idx++;
                         }

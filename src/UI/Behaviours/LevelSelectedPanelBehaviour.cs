@@ -90,14 +90,14 @@ namespace MatchThree.UI.Behaviours
                 }
                 else if (quest is TypeQuest)
                 {
-                    var quest_ = quest as TypeQuest;
+                    var typeQuest = quest as TypeQuest;
 
                     var ui = typeQuests[i];
 
                     imagesHolder.SetActive(true);
                     ui.SetActive(true);
-                    ui.typeImage.sprite = SpritePool.Instance.GetSprite(quest_.Type);
-                    ui.howMany.text = quest_.HowMany.ToString();
+                    ui.typeImage.sprite = SpritePool.Instance.GetSprite(typeQuest.Type);
+                    ui.howMany.text = typeQuest.HowMany.ToString();
                 }
             }
         }

@@ -43,7 +43,7 @@ namespace MatchThree.UI.Behaviours {
 		}
 		protected abstract void UpdateUI();
 		/// <summary>
-		/// UpdateUI runs every frame while isDirty is set, because nothing shown here clears it.
+		/// UpdateUI runs every frame while isDirty is set, because nothing here clears it.
 		/// </summary>
 		private void Update() {
 			if (isDirty) {

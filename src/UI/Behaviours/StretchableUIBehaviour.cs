@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using MatchThree.Controllers;
 namespace MatchThree.UI.Behaviours {
 	public class StretchableUIBehaviour : MonoBehaviour {
-		private bool isStreatched;
+		private bool isStretched;
 		private Vector3 initialScale = Vector3.zero;
 		[SerializeField]
 		private float strength = 0.3f;
@@ -13,7 +13,7 @@ namespace MatchThree.UI.Behaviours {
 		/// The scale at start is the rest scale that Update eases back toward.
 		/// </summary>
 		private void Start() {
-			initialScale = new Vector3(transform.localScale.x, transform.localScale.y, transform.localScale.z);
+			initialScale = transform.localScale;
 		}
 		private void Update() {
 			Vector3 scale = transform.localScale;

@@ -73,8 +73,7 @@ namespace MatchThree.UI.Controllers
             }
             else
             {
-                // On first open the objects are only activated; the show animation is presumably
-                // left to the behaviour's own start.
+                // On first open the objects are only activated; no show animation is set here.
                 animatedInAppPanel.gameObject.SetActive(true);
                 middlePackPanel.gameObject.SetActive(true);
             }

@@ -1,6 +1,7 @@
 using FS.Behaviours;
 using FS.Controllers;
 using MatchThree.Controllers;
+using MatchThree.Managers;
 using System.Collections;
 using TMPro;
 using UnityEngine;
@@ -69,7 +70,6 @@ namespace MatchThree.UI.Panels
         /// </summary>
         private void UpdateUserProgress()
         {
-            var score = AbstractController<ScoreController>.Instance.Score;
             var starCount = AbstractController<ScoreController>.Instance.EarnedStarsCount;
             var level = AbstractController<LevelController>.Instance.Level;
 
@@ -108,7 +108,7 @@ namespace MatchThree.UI.Panels
                 AbstractController<GameDataController>.Instance.SetMaxLevel(level + 1);
 
                 // Level is zero-based, so this fires on finishing the tenth level.
-                if (level == 9)
+                if (level == DefaultLevelManager.ENDLESS_MODE_UNLOCK_LEVEL)
                 {
                     AbstractController<LevelController>.Instance.SetEndlessLevelTipActive(true);
                 }
@@ -136,14 +136,13 @@ namespace MatchThree.UI.Panels
 
             if (levelCompletedPanel)
             {
-                var goldEarned = goldEarnedThisLevel;
-                var anyGoldAquired = goldEarned > 0;
+                var anyGoldAquired = goldEarnedThisLevel > 0;
 
                 gold.gameObject.SetActive(anyGoldAquired);
 
                 if (anyGoldAquired)
                 {
-                    gold.text = goldEarned.ToString();
+                    gold.text = goldEarnedThisLevel.ToString();
                 }
 
                 var starsEarned = AbstractController<ScoreController>.Instance.EarnedStarsCount;
