@@ -72,8 +72,8 @@ namespace MatchThree.Controllers
         private class SettingsStorage
         {
             private const string ADS_ENABLED = "ads_toggled";
-            private const string SOUND_ENABLED = "sound_toggled";
-            private const string LOOP_SOUND_ENABLED = "loop_sound_toggled";
+            private const string SOUND_MUTED = "sound_toggled";
+            private const string LOOP_SOUND_MUTED = "loop_sound_toggled";
             private const string BATTERY_SAVER_ENABLED = "bsaver_toggled";
 
             public static bool BatterySaverEnabled
@@ -96,15 +96,15 @@ namespace MatchThree.Controllers
                 }
             }
 
-            public static bool SoundEnabled
+            public static bool SoundMuted
             {
                 get
                 {
-                    return GetBool(SOUND_ENABLED);
+                    return GetBool(SOUND_MUTED);
                 }
                 set
                 {
-                    SetBool(SOUND_ENABLED, value);
+                    SetBool(SOUND_MUTED, value);
                 }
             }
 
@@ -120,15 +120,15 @@ namespace MatchThree.Controllers
                 }
             }
 
-            public static bool LoopSoundEnabled
+            public static bool LoopSoundMuted
             {
                 get
                 {
-                    return GetBool(LOOP_SOUND_ENABLED);
+                    return GetBool(LOOP_SOUND_MUTED);
                 }
                 set
                 {
-                    SetBool(LOOP_SOUND_ENABLED, value);
+                    SetBool(LOOP_SOUND_MUTED, value);
                 }
             }
 
@@ -143,7 +143,7 @@ namespace MatchThree.Controllers
             }
 
             /// <summary>
-            /// Only the ads flag is synced; sound, loop sound and battery saver stay device-local.
+            /// Only the ads flag is synced; the mute flags and battery saver stay device-local.
             /// </summary>
             public static void WriteData(ref Dictionary<string, string> container)
             {
@@ -308,16 +308,16 @@ namespace MatchThree.Controllers
             /// The endless mode shares the per-level score keys under this negative id, so it never
             /// collides with level ids 0 and up.
             /// </summary>
-            private const int ENDLESS_LEVEL_ID = -1 * 7;
+            private const int ENDLESS_LEVEL_ID = -7;
             private const string LEVEL_STARS = "level_{0}_stars";
             private const string LEVEL_MAX_SCORE = "level_{0}_max_score";
             private const string CURRENT_LEVEL = "current_level";
             private const string MAX_LEVEL = "max_level";
             private const string BOSS_KILL_DAY = "boss_kill_day";
 
-            public static void SetBossKillDay(int dayOfTheYear)
+            public static void SetBossKillDay(int killDay)
             {
-                PlayerPrefs.SetInt(BOSS_KILL_DAY, dayOfTheYear);
+                PlayerPrefs.SetInt(BOSS_KILL_DAY, killDay);
             }
 
             public static int GetBossKillDay()
@@ -440,15 +440,15 @@ namespace MatchThree.Controllers
             {
                 // Writes one score and one star entry per level from 0 to max inclusive, e.g. max
                 // 4 gives 5 of each.
-                int maxLevelsCount = GetMaxLevel();
-                container.Add(MAX_LEVEL, maxLevelsCount.ToString());
+                int maxLevel = GetMaxLevel();
+                container.Add(MAX_LEVEL, maxLevel.ToString());
                 container.Add(CURRENT_LEVEL, GetCurrentLevel().ToString());
 
-                for (int i = 0; i < maxLevelsCount + 1; i++)
+                for (int i = 0; i < maxLevel + 1; i++)
                 {
                     container.Add(string.Format(LEVEL_MAX_SCORE, i), GetMaxScore(i).ToString());
                 }
-                for (int i = 0; i < maxLevelsCount + 1; i++)
+                for (int i = 0; i < maxLevel + 1; i++)
                 {
                     container.Add(string.Format(LEVEL_STARS, i), GetStarsCollected(i).ToString());
                 }
@@ -529,23 +529,19 @@ namespace MatchThree.Controllers
 
         public void ToggleSound()
         {
-            SettingsStorage.SoundEnabled = !SettingsStorage.SoundEnabled;
+            SettingsStorage.SoundMuted = !SettingsStorage.SoundMuted;
         }
 
         public void ToggleLoopSound()
         {
-            SettingsStorage.LoopSoundEnabled = !SettingsStorage.LoopSoundEnabled;
+            SettingsStorage.LoopSoundMuted = !SettingsStorage.LoopSoundMuted;
         }
 
-        /// <summary>
-        /// This returns the sound-enabled flag despite the name, so callers see true when sound is
-        /// on.
-        /// </summary>
         public bool IsSoundMuted
         {
             get
             {
-                return SettingsStorage.SoundEnabled;
+                return SettingsStorage.SoundMuted;
             }
         }
 
@@ -565,7 +561,7 @@ namespace MatchThree.Controllers
         {
             get
             {
-                return SettingsStorage.LoopSoundEnabled;
+                return SettingsStorage.LoopSoundMuted;
             }
         }
 

@@ -117,11 +117,11 @@ namespace MatchThree.Ads.Controllers
 				// throws too.
 				placementConfigMap.Add(config.placement, config.networkConfig);
 			}
-			AdMobAdSupplier _adMobAdSupplier = new AdMobAdSupplier(HandleOnAdRewarded);
-			FacebookAdSupplier _facebookAdSupplier = new FacebookAdSupplier(gameObject, HandleOnAdRewarded);
+			AdMobAdSupplier adMobAdSupplier = new AdMobAdSupplier(HandleOnAdRewarded);
+			FacebookAdSupplier facebookAdSupplier = new FacebookAdSupplier(gameObject, HandleOnAdRewarded);
 
-			networkToSupplierMap.Add(AdNetwork.ADMOB, _adMobAdSupplier);
-			networkToSupplierMap.Add(AdNetwork.FACEBOOK, _facebookAdSupplier);
+			networkToSupplierMap.Add(AdNetwork.ADMOB, adMobAdSupplier);
+			networkToSupplierMap.Add(AdNetwork.FACEBOOK, facebookAdSupplier);
 
 			RequestAds();
 		}
@@ -255,20 +255,20 @@ namespace MatchThree.Ads.Controllers
 
 		public void ToggleBanner(bool toggle)
 		{
-			foreach (var _supplier in networkToSupplierMap.Values)
+			foreach (var supplier in networkToSupplierMap.Values)
 			{
-				if (_supplier.HasAdReady(AdPlacement.MAIN_BANNER))
+				if (supplier.HasAdReady(AdPlacement.MAIN_BANNER))
 				{
-					_supplier.ToggleBanner(toggle);	
+					supplier.ToggleBanner(toggle);	
 				}
 			}
 		}
 
 		public void CleanUp()
 		{
-			foreach(var _supplier in networkToSupplierMap.Values)
+			foreach(var supplier in networkToSupplierMap.Values)
 			{
-				_supplier.CleanUp();
+				supplier.CleanUp();
 			}
 
 			isServingAds = false;

@@ -38,10 +38,9 @@ namespace MatchThree.Ads.Managers
         }
         private AdRequest CreateAdRequest()
         {
-            AdRequest request = new AdRequest.Builder()
+            return new AdRequest.Builder()
                 .TagForChildDirectedTreatment(childDirected)
                 .Build();
-            return request;
         }
         public override void RequestBanner(string placementId, AdsController.AdPlacement placement)
         {
